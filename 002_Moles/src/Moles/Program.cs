@@ -1,0 +1,18 @@
+namespace Moles
+{
+#if WINDOWS || XBOX
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            using (MoleGame game = new MoleGame())
+            {
+                game.Run();
+            }
+        }
+    }
+#endif
+}

@@ -1,0 +1,151 @@
+using System;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Moles
+{
+    //the stats information
+
+    [Serializable]
+    public class Stats
+    {
+        /// <summary>
+        /// Whole seconds are shown; the fraction is cut off by the cast to long in Draw.
+        /// </summary>
+        public double TimePlaying;
+        public double TimeAlive;
+        public double Turns;
+        /// <summary>
+        /// Returned as float but summed in a long, so very large totals lose precision; an empty
+        /// history gives 0.
+        /// </summary>
+        public float TotalPickupCount
+        {
+            get
+            {
+                long sum = 0;
+
+                // Sums all 8 slots, including index 7, which has no named pick-up type and is not
+                // drawn.
+                for (int i = 0; i < 8; i++)
+                    sum += PickupTypeCount[i];
+
+                return sum;
+            }
+        }
+
+        /// <summary>
+        /// Kept in raw game units; Draw divides by 320 to show meters, so 640 units reads as 2.00
+        /// Meters.
+        /// </summary>
+        public double Distance;
+        public long TotalPoints;
+        public long GamesWon;
+        public long TimesKnockedOff1stPlace;
+
+
+        //0 = 1st place
+        //1 = 2nd place
+        //2 = 3rd place
+        //3 = 4th place
+        public long[] RankingPositionCount = new long[4];
+
+        //0 = null
+        //1 = walls
+        //2-5 = player #'s
+        //6 = big bomb
+        //7 = small bomb
+        //8 = laser
+        //9 = water
+        //10 = fall
+        public long[] KilledByCount = new long[12];
+
+        //0 = speedup
+        //1 = speeddown
+        //2 = convert
+        //3 = invincible
+        //4 = holymoley
+        //5 = bombsaway
+        //6 = random
+        public long[] PickupTypeCount = new long[8];
+
+        //as indexed by the player number, reveal which characters have been used the most
+        public long[] CharacterUseCount = new long[5];
+
+        /// <summary>
+        /// Public parameterless constructor; the arrays come from their field initializers, so a
+        /// new instance starts with all counts at zero.
+        /// </summary>
+        public Stats() : base()
+        {
+
+        }
+
+        /// <summary>
+        /// Draws three columns starting one line below startPos, since every row pre-adds
+        /// LineSpacing before drawing.
+        /// </summary>
+        public void Draw(SpriteBatch activeSB, Vector2 startPos)
+        {
+            SpriteFont font = MoleGame.Instance.m_fontFixed;
+
+            // Row height follows the fixed font, so a larger font stretches each column downward
+            // with no clipping.
+            Vector2 LineSpacing = new Vector2(0, font.LineSpacing);
+            // The second column starts 460 pixels right of startPos and the third 760 (460 + 300),
+            // so a label wider than these gaps overlaps the next column.
+            Vector2 RightColumn = new Vector2(460, 0);
+            Vector2 ThirdSection = new Vector2(300, 0);
+
+            Vector2 RunningPos = startPos;
+
+            // Padding after each label lines up the values only because the font is fixed-width.
+            activeSB.DrawString(font, "Time Playing:       " + (long)TimePlaying + " seconds", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Time Alive:         " + (long)TimeAlive + " seconds", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            // A bare advance leaves a blank line between groups.
+            RunningPos += LineSpacing;
+            activeSB.DrawString(font, "Distance Traveled:  " + String.Format("{0:0.00}", Distance / 320) + " Meters", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Corners Turned:     " + Turns, RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            RunningPos += LineSpacing;
+            activeSB.DrawString(font, "Total Score:        " + TotalPoints + " points", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            RunningPos += LineSpacing;
+            // Reads the ranking array, not GamesWon, so the two can differ.
+            activeSB.DrawString(font, "Won:       " + RankingPositionCount[0] + " games", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "2nd Place: " + RankingPositionCount[1] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "3rd Place: " + RankingPositionCount[2] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "4th Place: " + RankingPositionCount[3] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+
+            // Each column resets to startPos, so all three begin at the same height.
+            RunningPos = startPos + RightColumn;
+
+            activeSB.DrawString(font, "Killed By", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            RunningPos += LineSpacing;
+            // The player rows map player N to slot N+1, so Player 1 reads slot 2 and Player 4
+            // reads slot 5.
+            activeSB.DrawString(font, "Player 1:     " + KilledByCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Player 2:     " + KilledByCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Player 3:     " + KilledByCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Player 4:     " + KilledByCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Walls:        " + KilledByCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Big Bombs:    " + KilledByCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Small Bombs:  " + KilledByCount[7], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Lasers:       " + KilledByCount[8], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Drowning:     " + KilledByCount[9], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Falling:      " + KilledByCount[10], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+
+            RunningPos = startPos + RightColumn + ThirdSection;
+
+            activeSB.DrawString(font, "Collected", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            RunningPos += LineSpacing;
+            activeSB.DrawString(font, "Speed Up:       " + PickupTypeCount[0], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Speed Down:     " + PickupTypeCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Conversion:     " + PickupTypeCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Invincibility:  " + PickupTypeCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Holy Moley:     " + PickupTypeCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Bomb's Away:    " + PickupTypeCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Random:         " + PickupTypeCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+        }
+    }
+}
