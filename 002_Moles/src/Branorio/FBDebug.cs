@@ -56,7 +56,7 @@ namespace Branorio
         {
             Vector2 pos = m_pos;
 
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_spriteBatch.DrawString(m_font, m_debugText, pos, m_colour);
 

@@ -47,7 +47,7 @@ namespace Branorio
         }
         public static Vector2 GetThumbStickVector(int idx, FBPad.ThumbSticks stick)
         {
-            if (stick == FBPad.ThumbSticks.LEFT)
+            if (stick == FBPad.ThumbSticks.left)
             {
                 GamePadThumbSticks gpThumb = FBPad.GetThumbSticks((PlayerIndex)idx);
                 return gpThumb.Left;

@@ -25,29 +25,28 @@ namespace Moles
         {
             GraphicsDevice device = MoleGame.Instance.GraphicsDevice;
 
-            m_canvasRenderTarget = new RenderTarget2D(device, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight, 1,
-                SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
+            m_canvasRenderTarget = new RenderTarget2D(device, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight, false,
+                SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
         }
 
         public void Clear()
         {
             GraphicsDevice device = MoleGame.Instance.GraphicsDevice;
-            device.SetRenderTarget(0, m_canvasRenderTarget);
+            device.SetRenderTarget(m_canvasRenderTarget);
             // Transparent black, so whatever is drawn beneath the canvas shows through wherever
             // nothing has been drawn yet.
             device.Clear(new Color(0, 0, 0, 0));
-            device.SetRenderTarget(0, null);
+            device.SetRenderTarget(null);
         }
 
         public void Update(float dt)
         {
             GraphicsDevice device = MoleGame.Instance.GraphicsDevice;
-            device.SetRenderTarget(0, m_canvasRenderTarget);
+            device.SetRenderTarget(m_canvasRenderTarget);
 
             MoleGame.Instance.m_spriteBatch.Begin(
-                SpriteBlendMode.AlphaBlend,
                 SpriteSortMode.Deferred,
-                SaveStateMode.None);
+                BlendState.NonPremultiplied);
 
             // Mole sprites
             for (int i = 0; i < 4; ++i)
@@ -58,9 +57,9 @@ namespace Moles
 
             MoleGame.Instance.m_spriteBatch.End();
 
-            // The target must be unset before GetTexture returns the finished drawing.
-            device.SetRenderTarget(0, null);
-            m_canvasTexture = m_canvasRenderTarget.GetTexture();
+            // The target must be unset before its texture is drawn.
+            device.SetRenderTarget(null);
+            m_canvasTexture = m_canvasRenderTarget;
         }
 
         public void Draw(SpriteBatch activeSpriteBatch)

@@ -76,7 +76,7 @@ namespace Moles
             m_graphicsDevice = MoleGame.Instance.GraphicsDevice;
 
             // PreserveContents keeps what was drawn so the texture can be read back afterwards.
-            m_collisionRenderTarget = new RenderTarget2D(m_graphicsDevice, m_graphicsDevice.PresentationParameters.BackBufferWidth, m_graphicsDevice.PresentationParameters.BackBufferHeight, 1, m_graphicsDevice.PresentationParameters.BackBufferFormat, RenderTargetUsage.PreserveContents);  
+            m_collisionRenderTarget = new RenderTarget2D(m_graphicsDevice, m_graphicsDevice.PresentationParameters.BackBufferWidth, m_graphicsDevice.PresentationParameters.BackBufferHeight, false, m_graphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);  
         }
 
         /// <summary>
@@ -86,19 +86,19 @@ namespace Moles
         public void Clear()
         {
             // Prepare the rendertarget.
-            m_graphicsDevice.SetRenderTarget(0, m_collisionRenderTarget);
+            m_graphicsDevice.SetRenderTarget(m_collisionRenderTarget);
             m_graphicsDevice.Clear(new Color(0, 0, 0));
 
-            MoleGame.Instance.m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            MoleGame.Instance.m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Draw the level geometry
-            MoleGame.Instance.m_spriteBatch.Draw(DiggingGame.Instance.m_level.m_texture[(int)DiggingGame.EnvironmentTexture.kCollisionmap], Vector2.Zero, Color.White);
+            MoleGame.Instance.m_spriteBatch.Draw(DiggingGame.Instance.m_level.m_texture[(int)Level.Layers.kCollision], Vector2.Zero, Color.White);
 
             MoleGame.Instance.m_spriteBatch.End();
 
             // Stop rendering to the resource texture.
-            m_graphicsDevice.SetRenderTarget(0, null);
-            m_collisionTexture = m_collisionRenderTarget.GetTexture();
+            m_graphicsDevice.SetRenderTarget(null);
+            m_collisionTexture = m_collisionRenderTarget;
             Rectangle r = new Rectangle(0, 0, (int)MoleGame.kScreen.X, (int)MoleGame.kScreen.Y);
 
             m_collisionTexture.GetData(0, r, m_colTexAsColours, 0, (int)MoleGame.kScreen.X * (int)MoleGame.kScreen.Y);
@@ -233,7 +233,7 @@ namespace Moles
             {
                 // The CPU edits are uploaded only when the debug overlay is on, and are then drawn
                 // at half opacity.
-                m_collisionTexture.SetData(m_colTexAsColours, 0, (int)MoleGame.kScreen.X * (int)MoleGame.kScreen.Y, SetDataOptions.Discard);
+                m_collisionTexture.SetData(m_colTexAsColours, 0, (int)MoleGame.kScreen.X * (int)MoleGame.kScreen.Y);
                 activeSpriteBatch.Draw(m_collisionTexture, new Rectangle(0, 0, (int)MoleGame.kScreen.X, (int)MoleGame.kScreen.Y), new Color(0xff, 0xff, 0xff, 0x80));
             }
         }

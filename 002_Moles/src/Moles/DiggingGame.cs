@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
 using DataTypes;
-using Moles.Frontend.UI;
+using Moles.Frontend;
 using Branorio.Particles;
 
 namespace Moles 
@@ -704,7 +704,7 @@ namespace Moles
                             && !m_moles[i].m_ai.Active
                             && Branorio.Input.Pressed(i, Branorio.Input.ButtonId.kStart))
                         {
-                            PauseMenu.Show(m_moles[i]);
+                            UI.PauseMenu.Show(m_moles[i]);
                         }
                     }
 
@@ -1009,7 +1009,7 @@ namespace Moles
             MoleGame.Instance.GraphicsDevice.Clear(Color.Black);
 
             // underground level from terrain textures
-            sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, MoleGame.ms_cameraMatrix);
+            sb.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, MoleGame.ms_cameraMatrix);
             {
                 m_level.DrawUnderground(sb);
             }
@@ -1018,7 +1018,7 @@ namespace Moles
             // ripples look a bit weird if drawn on top of dirt like a sprite...
             MoleGame.Instance.DrawUndergroundParticles();
 
-            sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, MoleGame.ms_cameraMatrix);
+            sb.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, MoleGame.ms_cameraMatrix);
             {
                 // our fine friends tunnelling away
                 for (int i = 0; i < 4; i++)
@@ -1075,6 +1075,9 @@ namespace Moles
 
         }
 
+        // Mirror addressing for texture sampling in the post-transition batch.
+        static SamplerState ms_mirrorSampler = new SamplerState { AddressU = TextureAddressMode.Mirror, AddressV = TextureAddressMode.Mirror };
+
         public void DrawPostTransition()
         {
 
@@ -1082,11 +1085,8 @@ namespace Moles
             SpriteBatch sb = MoleGame.Instance.m_spriteBatch;
             // Scoreboards and the stats screen use their own untransformed batch, after the
             // transition, so they stay on top and ignore the camera.
-            sb.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, ms_mirrorSampler, null, null);
             {
-                // Mirror addressing is set for texture sampling inside this batch.
-                MoleGame.Instance.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Mirror;
-                MoleGame.Instance.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Mirror;
 
                 for (int i = 0; i < 4; i++)
                 {

@@ -20,7 +20,7 @@ namespace Moles
       Collider.CollisionType type = base.CollideWith(testPt, testHalfSz, interaction);
 
       // Only digging beneath triggers the blast; other interactions just report the type.
-      if (interaction == Collider.Interaction.kUnderTunnel)
+      if (interaction == Collider.Interaction.kInteract)
       {
         if(type == Collider.CollisionType.kBigExplosive)
         {

@@ -8,11 +8,9 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using DataTypes;
 using Branorio;
-using Branorio.Audio;
 
 
 namespace Moles
@@ -181,7 +179,7 @@ namespace Moles
 
 			foreach ( DataTypes.Object o in data.Objects )
 			{
-				Entity e = null;
+				Object e = null;
 				// Object types not listed here are ignored.
 				switch ( o.Type )
 				{

@@ -392,7 +392,7 @@ namespace Moles
             m_particles.Draw(GraphicsDevice);
 
 
-            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             Transition.Draw(m_spriteBatch);
 
 
@@ -403,7 +403,7 @@ namespace Moles
 
             // Text always over the transition.
 
-            m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             m_texticles.Draw();
             LoadingIcon.Draw(m_spriteBatch);
             m_notification.Draw(m_spriteBatch);
@@ -422,7 +422,7 @@ namespace Moles
                         m_trialOverScreen = Resources.LoadTexture2D("Frontend/trialOver");
                     }
 
-                    m_spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                    m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     m_spriteBatch.Draw(m_trialOverScreen, Vector2.Zero, Color.White);
                     m_spriteBatch.End();
                 }
@@ -437,7 +437,7 @@ namespace Moles
             // Draws and presents a frame by hand so it can be called from inside loading, outside
             // the normal Draw loop.
             GraphicsDevice.Clear(Color.Firebrick);
-            m_spriteBatch.Begin();
+            m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             
             
             m_loadingIcon.Update(0.2f);

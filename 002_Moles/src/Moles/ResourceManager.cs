@@ -192,7 +192,7 @@ namespace Moles
             // Converts Stopwatch ticks to 100 ns TimeSpan ticks. With a frequency of 3,000,000, a
             // delta of 100,000 gives 333,333 ticks, about 33 ms.
             TimeSpan elapsedTime = TimeSpan.FromTicks((delta * 10000000L) / Stopwatch.Frequency);
-            GameTime time = new GameTime(loadStartTime.TotalRealTime + elapsedTime, elapsedTime, loadStartTime.TotalGameTime + elapsedTime, elapsedTime);
+            GameTime time = new GameTime(loadStartTime.TotalGameTime + elapsedTime, elapsedTime);
             return time;
         }
 
@@ -218,7 +218,7 @@ namespace Moles
                 float t = m_splashTimer / m_splashAnimDuration;
                 t = MathHelper.Clamp( t, 0, 1 );
 
-                Color c = new Color( 255, 255, 255, (byte)(t * 255) );
+                Color c = new Color( 255, 255, 255, (int)(byte)(t * 255) );
 
                 float scale = 1.0f + (1 - t) * 1.0f;
 
@@ -239,7 +239,7 @@ namespace Moles
 
                 // This thread clears, draws and presents on its own while the loading screen runs.
                 MoleGame.Instance.GraphicsDevice.Clear(Color.White);
-                MoleGame.Instance.m_spriteBatch.Begin();
+                MoleGame.Instance.m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 MoleGame.Instance.m_spriteBatch.Draw(logo, r, c);
                 Transition.Draw(MoleGame.Instance.m_spriteBatch);
                 MoleGame.Instance.m_spriteBatch.End();

@@ -102,50 +102,50 @@ namespace Moles
             Vector2 RunningPos = startPos;
 
             // Padding after each label lines up the values only because the font is fixed-width.
-            activeSB.DrawString(font, "Time Playing:       " + (long)TimePlaying + " seconds", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Time Alive:         " + (long)TimeAlive + " seconds", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Time Playing:       " + (long)TimePlaying + " seconds", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Time Alive:         " + (long)TimeAlive + " seconds", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
             // A bare advance leaves a blank line between groups.
             RunningPos += LineSpacing;
-            activeSB.DrawString(font, "Distance Traveled:  " + String.Format("{0:0.00}", Distance / 320) + " Meters", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Corners Turned:     " + Turns, RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Distance Traveled:  " + String.Format("{0:0.00}", Distance / 320) + " Meters", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Corners Turned:     " + Turns, RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
             RunningPos += LineSpacing;
-            activeSB.DrawString(font, "Total Score:        " + TotalPoints + " points", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Total Score:        " + TotalPoints + " points", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
             RunningPos += LineSpacing;
             // Reads the ranking array, not GamesWon, so the two can differ.
-            activeSB.DrawString(font, "Won:       " + RankingPositionCount[0] + " games", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "2nd Place: " + RankingPositionCount[1] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "3rd Place: " + RankingPositionCount[2] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "4th Place: " + RankingPositionCount[3] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Won:       " + RankingPositionCount[0] + " games", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "2nd Place: " + RankingPositionCount[1] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "3rd Place: " + RankingPositionCount[2] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "4th Place: " + RankingPositionCount[3] + " times", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
 
             // Each column resets to startPos, so all three begin at the same height.
             RunningPos = startPos + RightColumn;
 
-            activeSB.DrawString(font, "Killed By", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Killed By", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
             RunningPos += LineSpacing;
             // The player rows map player N to slot N+1, so Player 1 reads slot 2 and Player 4
             // reads slot 5.
-            activeSB.DrawString(font, "Player 1:     " + KilledByCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Player 2:     " + KilledByCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Player 3:     " + KilledByCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Player 4:     " + KilledByCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Walls:        " + KilledByCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Big Bombs:    " + KilledByCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Small Bombs:  " + KilledByCount[7], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Lasers:       " + KilledByCount[8], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Drowning:     " + KilledByCount[9], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Falling:      " + KilledByCount[10], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Player 1:     " + KilledByCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Player 2:     " + KilledByCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Player 3:     " + KilledByCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Player 4:     " + KilledByCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Walls:        " + KilledByCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Big Bombs:    " + KilledByCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Small Bombs:  " + KilledByCount[7], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Lasers:       " + KilledByCount[8], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Drowning:     " + KilledByCount[9], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Falling:      " + KilledByCount[10], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
 
             RunningPos = startPos + RightColumn + ThirdSection;
 
-            activeSB.DrawString(font, "Collected", RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Collected", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
             RunningPos += LineSpacing;
-            activeSB.DrawString(font, "Speed Up:       " + PickupTypeCount[0], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Speed Down:     " + PickupTypeCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Conversion:     " + PickupTypeCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Invincibility:  " + PickupTypeCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Holy Moley:     " + PickupTypeCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Bomb's Away:    " + PickupTypeCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
-            activeSB.DrawString(font, "Random:         " + PickupTypeCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Graphics.Color.White);
+            activeSB.DrawString(font, "Speed Up:       " + PickupTypeCount[0], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Speed Down:     " + PickupTypeCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Conversion:     " + PickupTypeCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Invincibility:  " + PickupTypeCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Holy Moley:     " + PickupTypeCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Bomb's Away:    " + PickupTypeCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Random:         " + PickupTypeCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
         }
     }
 }

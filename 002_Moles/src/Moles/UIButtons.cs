@@ -108,7 +108,7 @@ namespace Moles
 
         public static void Draw(Buttons button, Vector2 pos, byte alpha, bool centered, SpriteBatch activeSpriteBatch)
         {
-            Draw(button, pos, 1.0f, new Color(255, 255, 255, alpha), centered, activeSpriteBatch);
+            Draw(button, pos, 1.0f, new Color(255, 255, 255, (int)alpha), centered, activeSpriteBatch);
         }
 
         public static void Draw(int pad, Buttons button, Vector2 pos, byte alpha, bool centered, SpriteBatch activeSpriteBatch)
@@ -121,7 +121,7 @@ namespace Moles
             }
             else
             {
-                col = new Color(255, 255, 255, alpha);
+                col = new Color(255, 255, 255, (int)alpha);
             }
             Draw(button, pos, 1.0f, col, centered, activeSpriteBatch);
         }

@@ -89,7 +89,7 @@ namespace SimpleDraw
 		{
 			// The buffer holds 65536 bytes; at 16 bytes per vertex (12 position plus 4 colour)
 			// that is 4096 vertices.
-			debugQuadVb_ = new DynamicVertexBuffer( GraphicsDevice, 65536, BufferUsage.WriteOnly );
+			debugQuadVb_ = new DynamicVertexBuffer( GraphicsDevice, typeof( VertexPositionColor ), 65536 / 16, BufferUsage.WriteOnly );
 
 			VertexElement[] elements = new VertexElement[2];
 			elements[0].Offset = 0;
@@ -100,9 +100,9 @@ namespace SimpleDraw
 			elements[1].Offset = 12;
 			elements[1].VertexElementFormat = VertexElementFormat.Color;
 			elements[1].VertexElementUsage = VertexElementUsage.Color;
-			debugQuadVdecl_ = new VertexDeclaration( GraphicsDevice, elements );
+			debugQuadVdecl_ = new VertexDeclaration( elements );
 
-			debugQuadFx_ = m_game.Content.Load<Effect>( "Shaders/lines" );
+			debugQuadFx_ = new BasicEffect( GraphicsDevice ); // no effect compiler here: stands in for Shaders/lines
 			debugQuadWvp_ = debugQuadFx_.Parameters["g_mWorldViewProjection"];
 		}
 

@@ -43,40 +43,32 @@ namespace Branorio.Particles
 		{	
 			// This defines the Position.
 			new VertexElement(
-				0,  
 				0, 
 				VertexElementFormat.Vector3, 
-				VertexElementMethod.Default, 
 				VertexElementUsage.Position, 
 				0
 			),
 			
 			// This defines the Velocity.
 			new VertexElement(
-				0,  
 				12, 
 				VertexElementFormat.Vector3, 
-				VertexElementMethod.Default, 
 				VertexElementUsage.Normal, 
 				0
 			),
          
          // This defines the Random.
 			new VertexElement(
-				0,  
 				24, 
 				VertexElementFormat.Color, 
-				VertexElementMethod.Default, 
 				VertexElementUsage.Color, 
 				0
 			),
 
 			// This defines the time.
 			new VertexElement(
-				0, 
 				28, 
 				VertexElementFormat.Single, 
-				VertexElementMethod.Default, 
 				VertexElementUsage.TextureCoordinate, 
 				0
 			),

@@ -71,9 +71,9 @@ namespace Moles.Frontend
                 // List index is cast to the award enum, so award order has to match the enum
                 // order.
                 if (Awards.IsLocked((Awards.AwardName)i))
-                    m_awards[i].m_colour = new Microsoft.Xna.Framework.Graphics.Color(32, 32, 32, 255);
+                    m_awards[i].m_colour = new Microsoft.Xna.Framework.Color(32, 32, 32, 255);
                 else
-                    m_awards[i].m_colour = Microsoft.Xna.Framework.Graphics.Color.White;
+                    m_awards[i].m_colour = Microsoft.Xna.Framework.Color.White;
             }
 
             m_timer = 0.0f;

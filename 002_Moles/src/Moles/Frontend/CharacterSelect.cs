@@ -456,7 +456,7 @@ namespace Moles.Frontend
                         {
                             Vector2 cpuPos = m_pos[i] + new Vector2(159, 536);
                             Vector2 cpuOffset = cpuPos - new Vector2(m_pressStartTex[i].Width * 0.5f, m_pressStartTex[i].Height * 0.5f);
-                            activeSB.Draw(m_pressStartTex[i], cpuOffset, new Color(255, 255, 255, m_startAlpha));
+                            activeSB.Draw(m_pressStartTex[i], cpuOffset, new Color(255, 255, 255, (int)m_startAlpha));
                         }
                     }
                 }

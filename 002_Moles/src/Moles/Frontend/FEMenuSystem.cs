@@ -189,7 +189,7 @@ namespace Moles.Frontend
             m_graphicsDevice.Clear(Color.Firebrick);
             
             SpriteBatch activeSB = MoleGame.Instance.m_spriteBatch;
-            activeSB.Begin(SpriteBlendMode.AlphaBlend);
+            activeSB.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             m_menu[(int)m_currentMenu].Draw(activeSB);
 

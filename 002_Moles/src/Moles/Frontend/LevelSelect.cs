@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 
-using WinRTPlatformTest;
 using Microsoft.Xna.Framework.GamerServices;
-using Moles.GameStates;
 using Moles.Frontend;
 using System.IO;
 

@@ -78,9 +78,9 @@ namespace Moles.Frontend
         {
             activeSB.Draw(m_bgTexture, new Vector2(0, 0), Color.White);
 
-            Moles.SimpleDraw.Text.Draw("Statistics", new Vector2(640, 90), SimpleDraw.Text.Alignment.CenterMiddle, Color.White, MoleGame.Instance.m_fontGameSmall, activeSB);
+            SimpleDraw.Text.Draw("Statistics", new Vector2(640, 90), SimpleDraw.Text.Alignment.CenterMiddle, Color.White, MoleGame.Instance.m_fontGameSmall, activeSB);
 
-            Moles.SimpleDraw.Text.Draw("< Mole " + (m_selectionId+1) + " >", new Vector2(640, 190), SimpleDraw.Text.Alignment.CenterMiddle, Color.White, MoleGame.Instance.m_fontGameSmall, activeSB);
+            SimpleDraw.Text.Draw("< Mole " + (m_selectionId+1) + " >", new Vector2(640, 190), SimpleDraw.Text.Alignment.CenterMiddle, Color.White, MoleGame.Instance.m_fontGameSmall, activeSB);
 
             Vector2 statsOff = new Vector2(160, 250);
             // m_selectionId stays within 0 to 3, which assumes m_moles holds at least four
