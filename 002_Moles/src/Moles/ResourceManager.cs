@@ -49,8 +49,10 @@ namespace Moles
         Thread m_asyncLoadThread;
         ManualResetEvent m_waitForMe;
 
-        Thread backgroundThread;
-        EventWaitHandle backgroundThreadExit;
+        // OpenGL draws only on the thread that owns the device, so the loading screen is drawn on
+        // the main thread, between the loads, while this is set.
+        bool loadingScreenActive;
+        long loadingScreenLastTime;
         string backgroundInfo;
 
         GameTime loadStartTime;
@@ -66,8 +68,6 @@ namespace Moles
 			NoTextureTexture = contentMan.Load<Texture2D>("Textures/notexture");
             m_waitForMe = new ManualResetEvent(false);
 
-            backgroundThread = new Thread( DrawLoadingScreen );
-            backgroundThreadExit = new ManualResetEvent( false );
             backgroundInfo = "";
 		}
 
@@ -143,6 +143,7 @@ namespace Moles
             {
                 backgroundInfo = path;
             }
+            DrawLoadingScreen();
 
 			return ret;
 		}
@@ -162,25 +163,17 @@ namespace Moles
 
         public void StartLoadingScreen()
         {
-            if( backgroundThread != null )
+            if( !loadingScreenActive )
             {
-                // A Thread can only be started once, so a second call throws ThreadStateException.
                 loadStartTime = new GameTime();
-                backgroundThread.Start();                
+                loadingScreenLastTime = Stopwatch.GetTimestamp();
+                loadingScreenActive = true;
             }
         }
 
         public void StopLoadingScreen()
         {
-            // The loop checks this event at most every 33 ms, so Join waits about one frame.
-            if( backgroundThread != null )
-            {
-                //signal thread 
-                backgroundThreadExit.Set();
-
-                //wait for thread to finish
-                backgroundThread.Join();
-            }
+            loadingScreenActive = false;
 
             Transition.Start(Transition.Direction.kOut, Transition.Style.kFade, 2.0f, Color.White, MoleGame.Instance.m_frontend.m_interstitialTex);
         }
@@ -200,14 +193,12 @@ namespace Moles
         {
             Texture2D logo = MoleGame.Instance.m_logo;
 
-            long lastTime = Stopwatch.GetTimestamp();
-
-            // WaitOne(33) paces the loop at roughly 30 frames a second and returns true once the
-            // exit event is set.
-            while ( !backgroundThreadExit.WaitOne(33) )
+            // Called after each load: draws a frame once 33 ms have passed since the last one,
+            // roughly 30 frames a second while loading goes on.
+            if ( loadingScreenActive && Stopwatch.GetTimestamp() - loadingScreenLastTime >= Stopwatch.Frequency * 33 / 1000 )
             {
                 //create fake gametime
-                GameTime time = GetGameTime(ref lastTime);
+                GameTime time = GetGameTime(ref loadingScreenLastTime);
 
                 float dt = (float)time.ElapsedGameTime.TotalSeconds;
 
@@ -237,7 +228,7 @@ namespace Moles
 
                 Transition.Update( dt );
 
-                // This thread clears, draws and presents on its own while the loading screen runs.
+                // The loading screen clears, draws and presents on its own, outside Game.Draw.
                 MoleGame.Instance.GraphicsDevice.Clear(Color.White);
                 MoleGame.Instance.m_spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 MoleGame.Instance.m_spriteBatch.Draw(logo, r, c);
