@@ -110,8 +110,8 @@ namespace Moles
 
             graphics.PreferredBackBufferWidth = (int)kScreen.X;
             graphics.PreferredBackBufferHeight = (int)kScreen.Y;
-            // 32-bit back buffer with no alpha channel.
-            graphics.PreferredBackBufferFormat = SurfaceFormat.Bgr32;
+            // 32-bit back buffer (OpenGL has no Bgr32, the 3.1 format without alpha).
+            graphics.PreferredBackBufferFormat = SurfaceFormat.Color;
             
 
             m_game = new DiggingGame();

@@ -10,6 +10,7 @@ namespace Moles
         {
             using (MoleGame game = new MoleGame())
             {
+                Stubs.VirtualPads.AttachIfSet();
                 game.Run();
             }
         }

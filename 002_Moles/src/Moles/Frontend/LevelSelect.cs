@@ -200,7 +200,7 @@ namespace Moles.Frontend
         {
           m_previews[worldNum, levelNum] = new ItemPreview();
           m_previews[worldNum, levelNum].m_path = worldDir + "/" + string.Format("{0:00}", levelNum+1);
-          m_previews[worldNum, levelNum].m_texture = MoleGame.Instance.Resources.LoadTexture2D(m_previews[worldNum, levelNum].m_path + "/" + "preview", ResourceManager.Priority.Whenever);
+          m_previews[worldNum, levelNum].m_texture = MoleGame.Instance.Resources.LoadTexture2D(m_baseDir + "/World " + worldNum + "/" + string.Format("{0:00}", levelNum+1) + "/" + "preview", ResourceManager.Priority.Whenever);
           int colIdx = levelNum % kNumLevelsPerRow;
           int rowIdx = levelNum / kNumLevelsPerRow;
           m_previews[worldNum, levelNum].m_pos = new Vector2(colIdx * m_ItemPreviewSpacing.X, rowIdx * m_ItemPreviewSpacing.Y) + m_ItemPreviewPosTL + pageOffset;

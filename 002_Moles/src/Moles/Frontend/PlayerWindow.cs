@@ -184,8 +184,8 @@ namespace Moles.Frontend
 			}
 			else
 			{
-				// Going up, dy runs 1260 down to 840.
-				dy = (int)((1.0f - m_progress) * 420) + 840;
+				// Going up, dy runs 840 down to 420, so the centre cell slides from y + 420 to y.
+				dy = (int)((1.0f - m_progress) * 420) + 420;
 			}
 
 			//Update Rects Y
