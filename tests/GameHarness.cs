@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Moles;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Moles.Tests
+{
+    /// <summary>
+    /// The real MoleGame, started as Program does, on one thread that owns its OpenGL device. Tests
+    /// hand it work with Run; time is stepped by hand, a frame at a time.
+    /// </summary>
+    public class TestGame : MoleGame
+    {
+        TimeSpan m_total = TimeSpan.Zero;
+        static List<Keys> ms_keys;
+
+        public void Step(float dt = 1 / 60f)
+        {
+            TimeSpan elapsed = TimeSpan.FromSeconds(dt);
+            m_total += elapsed;
+            Update(new GameTime(m_total, elapsed));
+        }
+
+        public void Seconds(float seconds)
+        {
+            for (float t = 0; t < seconds; t += 1 / 60f)
+                Step();
+        }
+
+        /// <summary>Skips the game clock forward, as a long session would.</summary>
+        public void Age(double seconds)
+        {
+            m_total += TimeSpan.FromSeconds(seconds);
+        }
+
+        public void DrawFrame()
+        {
+            Draw(new GameTime(m_total, TimeSpan.FromSeconds(1 / 60f)));
+        }
+
+        /// <summary>The colour of a pixel of the frame just drawn.</summary>
+        public Color Pixel(int x, int y)
+        {
+            Color[] c = new Color[1];
+            GraphicsDevice.GetBackBufferData(new Rectangle(x, y, 1, 1), c, 0, 1);
+            return c[0];
+        }
+
+        /// <summary>Holds exactly these keys, as SDL reports them to MonoGame's Keyboard.</summary>
+        public static void Hold(params Keys[] keys)
+        {
+            if (ms_keys == null)
+                ms_keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ms_keys.Clear();
+            ms_keys.AddRange(keys);
+        }
+
+        /// <summary>Player (0-3) presses a key of Branorio/Input.cs for a frame, then lets go.</summary>
+        public void Press(int player, Keys key)
+        {
+            Keys digit = Keys.D1 + player;
+            Hold(digit);
+            Step();
+            Hold(digit, key);
+            Step();
+            Hold();
+            Step();
+        }
+
+        public void SetActive(bool active)
+        {
+            object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+            platform.GetType().GetProperty("IsActive").SetValue(platform, active);
+        }
+    }
+
+    public static class Harness
+    {
+        static readonly BlockingCollection<Action> ms_work = new BlockingCollection<Action>();
+        static TestGame ms_game;
+        public static readonly string SaveDir = Path.Combine(Path.GetTempPath(), "moles-tests-" + Environment.ProcessId);
+
+        static Harness()
+        {
+            Thread t = new Thread(() =>
+            {
+                foreach (Action a in ms_work.GetConsumingEnumerable())
+                    a();
+            });
+            t.IsBackground = true;
+            t.Start();
+        }
+
+        /// <summary>Runs the work on the game thread, starting the game first if it is not yet.</summary>
+        public static void Run(Action<TestGame> work)
+        {
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                ms_work.Add(() =>
+                {
+                    try
+                    {
+                        if (ms_game == null)
+                            Start();
+                        work(ms_game);
+                    }
+                    catch (Exception e)
+                    {
+                        error = ExceptionDispatchInfo.Capture(e);
+                    }
+                    finally
+                    {
+                        TestGame.Hold();
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
+            if (error != null)
+                error.Throw();
+        }
+
+        static void Start()
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Environment.SetEnvironmentVariable("MOLES_SAVE_DIR", SaveDir);
+            Environment.SetEnvironmentVariable("MOLES_VIRTUAL_PADS", "1");
+            ms_game = new TestGame();
+            Stubs.VirtualPads.AttachIfSet();
+            ms_game.RunOneFrame();
+            ms_game.SetActive(true);
+        }
+    }
+}
