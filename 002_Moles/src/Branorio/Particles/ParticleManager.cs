@@ -12,10 +12,10 @@ namespace Branorio.Particles
     public class ParticleManager
     {
         /// <summary>
-        /// The projection spans screen pixels, so particle positions are in screen units, and depth
-        /// runs from 10 to 2000.
+        /// The projection spans screen pixels, y down, so particle positions are in screen units,
+        /// and depth runs from 10 to 2000.
         /// </summary>
-        private static Matrix ms_orthoProjMat = Matrix.CreateOrthographicOffCenter(0.0f, Moles.MoleGame.kScreen.X, 0.0f, Moles.MoleGame.kScreen.Y, 10, 2000);
+        private static Matrix ms_orthoProjMat = Matrix.CreateOrthographicOffCenter(0.0f, Moles.MoleGame.kScreen.X, Moles.MoleGame.kScreen.Y, 0.0f, 10, 2000);
         private static Matrix ms_orthoViewMat = Matrix.CreateLookAt(Vector3.Backward, Vector3.Forward, Vector3.Up);
         /// <summary>
         /// Systems stay in this list until DeInit. Adding one during Update or Draw would break the

@@ -6,7 +6,7 @@ namespace Branorio.Particles
 {
     /// <summary>
     /// The look and motion of one particle system, filled in by its InitSettings. Velocities,
-    /// gravity and sizes are in screen units; a particle's random share of each Min..Max range is
+    /// gravity and sizes are in screen pixels; a particle's random share of each Min..Max range is
     /// picked when it is added.
     /// </summary>
     public class ParticleSettings
@@ -25,12 +25,14 @@ namespace Branorio.Particles
         public float MinHorizontalVelocity = 0;
         public float MaxHorizontalVelocity = 0;
 
+        // Up the screen.
         public float MinVerticalVelocity = 0;
         public float MaxVerticalVelocity = 0;
 
         // Speed at the end of its life as a share of the starting speed: 0 stops, 1 keeps going.
         public float EndVelocity = 1;
 
+        // Its Y points up the screen, as the vertical velocity does.
         public Vector3 Gravity = Vector3.Zero;
 
         public Color MinColor = Color.White;

@@ -8,8 +8,8 @@ namespace Branorio.Particles
 {
     /// <summary>
     /// Base of every particle effect. A subclass fills in the settings; particles are added at
-    /// positions in the camera's space, live for the settings' duration and are drawn as textured
-    /// sprites, growing, turning and fading out.
+    /// screen positions, live for the settings' duration and are drawn as textured sprites,
+    /// growing, turning and fading out.
     /// </summary>
     public abstract class ParticleSystem
     {
@@ -65,7 +65,8 @@ namespace Branorio.Particles
 
             velocity *= m_settings.EmitterVelocitySensitivity;
             velocity.X += MathHelper.Lerp(m_settings.MinHorizontalVelocity, m_settings.MaxHorizontalVelocity, (float)ms_random.NextDouble());
-            velocity.Y += MathHelper.Lerp(m_settings.MinVerticalVelocity, m_settings.MaxVerticalVelocity, (float)ms_random.NextDouble());
+            // Vertical velocity and gravity point up the screen, whose y runs down.
+            velocity.Y -= MathHelper.Lerp(m_settings.MinVerticalVelocity, m_settings.MaxVerticalVelocity, (float)ms_random.NextDouble());
 
             ParticleVertex particle = new ParticleVertex();
             particle.Position = position;
@@ -111,7 +112,8 @@ namespace Branorio.Particles
             float t = particle.Time;
             float life = Lifetime(particle);
             float travelled = t - (1 - m_settings.EndVelocity) * t * t / (2 * life);
-            return particle.Position + particle.Velocity * travelled + m_settings.Gravity * (0.5f * t * t);
+            Vector3 gravity = new Vector3(m_settings.Gravity.X, -m_settings.Gravity.Y, m_settings.Gravity.Z);
+            return particle.Position + particle.Velocity * travelled + gravity * (0.5f * t * t);
         }
 
         public void Draw(GraphicsDevice device)
