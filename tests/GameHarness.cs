@@ -140,6 +140,76 @@ namespace Moles.Tests
             Stubs.VirtualPads.AttachIfSet();
             ms_game.RunOneFrame();
             ms_game.SetActive(true);
+
+            // What a player sees once the loading screen has faded out.
+            ms_game.Seconds(2.5f);
+            ms_game.DrawFrame();
+            FirstScreen = ms_game.Pixel(20, 20);
+            FirstMenu = Peek.Menu(ms_game);
+        }
+
+        public static Color FirstScreen;
+        public static Moles.Frontend.FEMenuSystem.FEState FirstMenu;
+    }
+}
+
+namespace Moles.Tests
+{
+    using Moles.Frontend;
+    using Microsoft.Xna.Framework.GamerServices;
+
+    public static class Peek
+    {
+        const BindingFlags kAll = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+
+        public static T Get<T>(object o, string field)
+        {
+            Type t = o as Type ?? o.GetType();
+            for (; t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, kAll);
+                if (f != null)
+                    return (T)f.GetValue(o is Type ? null : o);
+            }
+            throw new MissingFieldException(field);
+        }
+
+        public static FEMenuSystem.FEState Menu(TestGame g)
+        {
+            return Get<FEMenuSystem.FEState>(g.m_frontend, "m_currentMenu");
+        }
+
+        /// <summary>Back to the front end's given menu, from wherever the last test left the game.</summary>
+        public static void GoTo(TestGame g, FEMenuSystem.FEState menu)
+        {
+            if (UI.PauseMenu.IsActive)
+                g.Press(0, Keys.Enter);
+            g.SetState(MoleGame.GameState.kFrontend);
+            g.Seconds(0.1f);
+            g.m_frontend.SetMenu(menu);
+            g.Seconds(0.1f);
+            Assert.Equal(menu, Menu(g));
+        }
+
+        /// <summary>The game as bought, for a test's own call; trial again afterwards.</summary>
+        public static IDisposable FullGame()
+        {
+            return new FullMode();
+        }
+
+        class FullMode : IDisposable
+        {
+            bool[] m_characters = (bool[])CharacterSelect.ms_characterAvailable.Clone();
+            bool[,] m_levels = (bool[,])LevelSelect.ms_levelAvailable.Clone();
+
+            public FullMode() { Guide.IsTrialMode = false; }
+
+            public void Dispose()
+            {
+                Guide.IsTrialMode = true;
+                CharacterSelect.ms_characterAvailable = m_characters;
+                LevelSelect.ms_levelAvailable = m_levels;
+            }
         }
     }
 }

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using Moles.Frontend;
 using Xunit;
 
@@ -12,9 +11,10 @@ namespace Moles.Tests
         {
             Harness.Run(g =>
             {
-                g.Seconds(2.5f);
-                g.DrawFrame();
-                Assert.Equal(new Color(120, 80, 40), g.Pixel(20, 20));
+                Assert.Equal(FEMenuSystem.FEState.kTitleScreen, Harness.FirstMenu);
+                Assert.Equal(new Color(120, 80, 40), Harness.FirstScreen);
+                Assert.NotNull(g.Resources.TextureLoaded("FrontEnd/fe_titlepage"));
+                Assert.Equal("music00", Peek.Get<Microsoft.Xna.Framework.Audio.Cue>(g, "m_currentMusic").Name);
             });
         }
     }
