@@ -174,6 +174,20 @@ namespace Moles.Tests
             throw new MissingFieldException(field);
         }
 
+        public static void Set(object o, string field, object value)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, kAll);
+                if (f != null)
+                {
+                    f.SetValue(o, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(field);
+        }
+
         public static FEMenuSystem.FEState Menu(TestGame g)
         {
             return Get<FEMenuSystem.FEState>(g.m_frontend, "m_currentMenu");
