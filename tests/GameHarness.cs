@@ -146,7 +146,10 @@ namespace Moles.Tests
             ms_game.DrawFrame();
             FirstScreen = ms_game.Pixel(20, 20);
             FirstMenu = Peek.Menu(ms_game);
+            FirstMusic = Peek.Get<Microsoft.Xna.Framework.Audio.Cue>(ms_game, "m_currentMusic").Name;
         }
+
+        public static string FirstMusic;
 
         public static Color FirstScreen;
         public static Moles.Frontend.FEMenuSystem.FEState FirstMenu;

@@ -14,7 +14,7 @@ namespace Moles.Tests
                 Assert.Equal(FEMenuSystem.FEState.kTitleScreen, Harness.FirstMenu);
                 Assert.Equal(new Color(120, 80, 40), Harness.FirstScreen);
                 Assert.NotNull(g.Resources.TextureLoaded("FrontEnd/fe_titlepage"));
-                Assert.Equal("music00", Peek.Get<Microsoft.Xna.Framework.Audio.Cue>(g, "m_currentMusic").Name);
+                Assert.Equal("music00", Harness.FirstMusic);
             });
         }
     }

@@ -274,7 +274,8 @@ namespace Moles
             {
                 // A requested state change takes effect only here, and only while the input
                 // blocker is inactive, so switching waits for transitions to end.
-                if (m_nextGameState != m_gameState)
+                bool entered = m_nextGameState != m_gameState;
+                if (entered)
                 {
                     m_gameState = m_nextGameState;
                     if (m_nextGameState == GameState.kFrontend)
@@ -302,14 +303,19 @@ namespace Moles
                 if (Notification.BlockerActive || !IsActive )
                     dt = 0;
 
-                switch (m_gameState)
+                // The state just entered gets its first update next frame, so the press that
+                // asked for it (the pause menu's Quit) is not read again by the menu it opens.
+                if (!entered)
                 {
-                    case GameState.kFrontend:
-                        m_frontend.Update(dt);
-                        break;
-                    case GameState.kGame:
-                        m_game.Update(dt);
-                        break;
+                    switch (m_gameState)
+                    {
+                        case GameState.kFrontend:
+                            m_frontend.Update(dt);
+                            break;
+                        case GameState.kGame:
+                            m_game.Update(dt);
+                            break;
+                    }
                 }
             }
             else
