@@ -29,7 +29,17 @@ namespace Moles.Tests
             TimeSpan elapsed = TimeSpan.FromSeconds(dt);
             m_total += elapsed;
             Update(new GameTime(m_total, elapsed));
+
+            // Software OpenGL is slow, so every fifth frame is drawn, and each frame after a switch
+            // between the front end and the game.
+            GameState state = Peek.Get<GameState>(this, "m_gameState");
+            if (++m_frames % 5 == 0 || state != m_drawnState)
+                Draw(new GameTime(m_total, elapsed));
+            m_drawnState = state;
         }
+
+        int m_frames;
+        GameState m_drawnState;
 
         public void Seconds(float seconds)
         {

@@ -261,6 +261,9 @@ namespace Moles
             FBDebug.Update();
 
             Input.Update(dt);
+            // Taken before the box reads its input, so the frame in which a press closes it (the
+            // pause menu's Quit) stays blocked and the screen behind does not read the press again.
+            bool inputBlocked = UI.InputBlockerActive();
             UI.Update(dt);
             LoadingIcon.Update(dt);
             Transition.Update(dt);
@@ -270,12 +273,11 @@ namespace Moles
             m_undergroundParticles.Update(gameTime);
             m_notification.Update(dt);
             
-            if (!UI.InputBlockerActive())
+            if (!inputBlocked)
             {
                 // A requested state change takes effect only here, and only while the input
                 // blocker is inactive, so switching waits for transitions to end.
-                bool entered = m_nextGameState != m_gameState;
-                if (entered)
+                if (m_nextGameState != m_gameState)
                 {
                     m_gameState = m_nextGameState;
                     if (m_nextGameState == GameState.kFrontend)
@@ -303,19 +305,14 @@ namespace Moles
                 if (Notification.BlockerActive || !IsActive )
                     dt = 0;
 
-                // The state just entered gets its first update next frame, so the press that
-                // asked for it (the pause menu's Quit) is not read again by the menu it opens.
-                if (!entered)
+                switch (m_gameState)
                 {
-                    switch (m_gameState)
-                    {
-                        case GameState.kFrontend:
-                            m_frontend.Update(dt);
-                            break;
-                        case GameState.kGame:
-                            m_game.Update(dt);
-                            break;
-                    }
+                    case GameState.kFrontend:
+                        m_frontend.Update(dt);
+                        break;
+                    case GameState.kGame:
+                        m_game.Update(dt);
+                        break;
                 }
             }
             else
