@@ -8,7 +8,7 @@ namespace Microsoft.Xna.Framework.Storage
 {
     public class StorageDevice
     {
-        public static string RootPath
+        static string RootPath
         {
             get
             {

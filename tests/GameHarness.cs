@@ -201,6 +201,11 @@ namespace Moles.Tests
             throw new MissingFieldException(field);
         }
 
+        public static int Particles(Branorio.Particles.ParticleSystem system)
+        {
+            return Get<System.Collections.IList>(system, "m_particles").Count;
+        }
+
         public static FEMenuSystem.FEState Menu(TestGame g)
         {
             return Get<FEMenuSystem.FEState>(g.m_frontend, "m_currentMenu");

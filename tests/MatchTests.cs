@@ -117,7 +117,7 @@ namespace Moles.Tests
                 Mole swimmer = game.m_moles[2];
                 StepUntil(g, () => game.m_collision.GetCollisionTypeAt(swimmer.m_pos) == CT.kWater, 2);
                 g.Step();
-                Assert.True(game.RippleParticles.ActiveParticles > 0);
+                Assert.True(Peek.Particles(game.RippleParticles) > 0);
                 Assert.IsType<Ripples_PS>(game.RippleParticles);
                 Assert.False(Awards.IsLocked(Awards.AwardName.kWetMole));
 
@@ -127,7 +127,7 @@ namespace Moles.Tests
                 g.Press(1, Keys.Down);
                 StepUntil(g, () => faller.m_state == Mole.State.kDead, 2);
                 Assert.Equal(CT.kHole, KilledBy(faller));
-                Assert.True(game.PuffParticles.ActiveParticles > 0);
+                Assert.True(Peek.Particles(game.PuffParticles) > 0);
                 Assert.False(Awards.IsLocked(Awards.AwardName.kHoleyMoley));
 
                 g.Seconds(0.5f);
@@ -150,6 +150,13 @@ namespace Moles.Tests
                 PredatorLaser laser = game.m_entities.OfType<PredatorLaser>().Single();
                 Mole[] moles = game.m_moles;
                 g.Seconds(1.1f);
+
+                // Power-ups drop on free dirt only: not in water, holes, walls or tunnels.
+                for (int i = 0; i < 40; i++)
+                {
+                    Vector3 at = Peek.Get<Vector3>(game.DropPowerup(Powerup.Type.kRandom), "m_pos");
+                    Assert.Equal(CT.kNone, game.m_collision.GetCollisionTypeAt(new Vector2(at.X, at.Z)));
+                }
 
                 bomb.m_pos = moles[0].m_pos + new Vector2(60, 0);
                 StepUntil(g, () => moles[0].m_state == Mole.State.kDead, 1);

@@ -67,13 +67,6 @@ namespace Moles.Tests
                 g.Seconds(1);
                 Assert.True(Peek.Get<Powerup[]>(game, "m_powerups").Count(p => p.m_state == Powerup.State.kIdle) > dropped + 3);
 
-                // Random drops land on free dirt only.
-                foreach (Powerup p in Peek.Get<Powerup[]>(game, "m_powerups").Where(p => p.m_state == Powerup.State.kIdle))
-                {
-                    Vector3 at = Peek.Get<Vector3>(p, "m_pos");
-                    Assert.Equal(CT.kNone, game.m_collision.GetCollisionTypeAt(new Vector2(at.X, at.Z)));
-                }
-
                 Collect(game, moles[0], PT.kSpeedUp);
                 Assert.Equal(300, moles[0].m_vel.Length(), 1);
                 Collect(game, moles[0], PT.kSpeedUp);
@@ -180,7 +173,7 @@ namespace Moles.Tests
                     Assert.Equal(round, moles[1].m_score);
                     Assert.Equal(0, moles[0].m_score);
                     Assert.Equal(1, moles[1].m_scoreForLastRound);
-                    Assert.True(stars.ActiveParticles > 0);
+                    Assert.True(Peek.Particles(stars) > 0);
                     Assert.Same(moles[1], game.RankedMole[0]);
                     Assert.True(game.IsWinning(moles[1]));
                     Assert.False(game.IsWinning(moles[0]));
@@ -276,7 +269,7 @@ namespace Moles.Tests
                 Sparkles_PS sparkles = game.SparkleParticles;
                 Vector2 at = new Vector2(640, 400);
                 game.Sparkle(at);
-                Assert.Equal(5, sparkles.ActiveParticles);
+                Assert.Equal(5, Peek.Particles(sparkles));
                 Vector3 start = sparkles.ParticlePosition(0);
                 Assert.Equal(32, Vector2.Distance(new Vector2(start.X, start.Y), at), 1);
 
@@ -291,7 +284,7 @@ namespace Moles.Tests
                 Assert.True(seen);
 
                 g.Seconds(2);
-                Assert.Equal(0, sparkles.ActiveParticles);
+                Assert.Equal(0, Peek.Particles(sparkles));
             });
         }
 
@@ -343,11 +336,11 @@ namespace Moles.Tests
                 TestGame.Hold();
                 Assert.Equal(CT.kNone, game.m_collision.GetCollisionTypeAt(trail));
 
-                int puffs = game.PuffParticles.ActiveParticles;
+                int puffs = Peek.Particles(game.PuffParticles);
                 TestGame.Hold(Keys.P);
                 g.Step();
                 TestGame.Hold();
-                Assert.Equal(puffs + 40, game.PuffParticles.ActiveParticles);
+                Assert.Equal(puffs + 40, Peek.Particles(game.PuffParticles));
 
                 Lines lines = new Lines();
                 Trace.Listeners.Add(lines);

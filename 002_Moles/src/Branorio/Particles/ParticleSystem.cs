@@ -50,11 +50,6 @@ namespace Branorio.Particles
 
         protected abstract void InitSettings(ParticleSettings settings);
 
-        internal int ActiveParticles
-        {
-            get { return m_particles.Count; }
-        }
-
         /// <summary>
         /// Adds one particle; it is dropped when MaxParticles are already alive.
         /// </summary>
