@@ -42,8 +42,7 @@ namespace Branorio.Particles
             m_blendState.ColorDestinationBlend = m_settings.DestinationBlend;
             m_blendState.AlphaDestinationBlend = m_settings.DestinationBlend;
 
-            if (game.GraphicsDevice != null)
-                m_spriteBatch = new SpriteBatch(game.GraphicsDevice);
+            m_spriteBatch = new SpriteBatch(game.GraphicsDevice);
 
             manager.Add(this);
         }
@@ -113,7 +112,7 @@ namespace Branorio.Particles
 
         public void Draw(GraphicsDevice device)
         {
-            if (m_particles.Count == 0 || m_spriteBatch == null)
+            if (m_particles.Count == 0)
                 return;
 
             Matrix viewProjection = m_view * m_projection;
