@@ -178,6 +178,7 @@ namespace Moles.Tests
                     Assert.True(game.IsWinning(moles[1]));
                     Assert.False(game.IsWinning(moles[0]));
                     Assert.True(Peek.Get<MidRoundStats>(game, "m_midRoundStatsScreen").m_drawMe);
+                    Assert.NotEmpty(Peek.Get<System.Collections.IList>(g.m_texticles, "m_texticles"));
                     if (round == 1)
                     {
                         g.Seconds(2.4f);
