@@ -47,6 +47,14 @@ namespace Moles.Tests
                 Step();
         }
 
+        /// <summary>Steps frames until done, failing if that takes longer than the given seconds.</summary>
+        public void StepUntil(Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds && !done(); t += 1 / 60f)
+                Step();
+            Assert.True(done());
+        }
+
         /// <summary>Skips the game clock forward, as a long session would.</summary>
         public void Age(double seconds)
         {

@@ -42,13 +42,6 @@ namespace Moles.Tests
 
         static CT KilledBy(Mole m) { return Peek.Get<CT>(m, "m_killedBy"); }
 
-        static void StepUntil(TestGame g, Func<bool> done, float seconds)
-        {
-            for (float t = 0; t < seconds && !done(); t += 1 / 60f)
-                g.Step();
-            Assert.True(done());
-        }
-
         [Fact]
         public void RoundLoadsTheLevelPlaysItsMusicAndStartsAfterTheIntro()
         {
@@ -94,12 +87,12 @@ namespace Moles.Tests
                 g.Press(1, Keys.Right);
                 g.Seconds(0.4f);
                 g.Press(1, Keys.Up);
-                StepUntil(g, () => moles[1].m_state == Mole.State.kDead, 1);
+                g.StepUntil(() => moles[1].m_state == Mole.State.kDead, 1);
                 Assert.Equal(CT.kMole1, KilledBy(moles[1]));
 
                 g.Press(0, Keys.Up);
                 Assert.Equal(-150, moles[0].m_vel.Y);
-                StepUntil(g, () => moles[0].m_state == Mole.State.kDead, 2);
+                g.StepUntil(() => moles[0].m_state == Mole.State.kDead, 2);
                 Assert.Equal(CT.kWall, KilledBy(moles[0]));
                 Assert.Contains(Effects.ms_activeFX, fx => fx.m_sprite != null);
                 Assert.True(Peek.Get<float>(g, "m_camTimer") > 0);
@@ -115,7 +108,7 @@ namespace Moles.Tests
                 DiggingGame game = Play(g, "World 1/01", DiggingGame.Rules.kFirstToN, 5, H.kNotPlaying, H.kHuman, H.kHuman, H.kHuman);
                 StillObjects(game);
                 Mole swimmer = game.m_moles[2];
-                StepUntil(g, () => game.m_collision.GetCollisionTypeAt(swimmer.m_pos) == CT.kWater, 2);
+                g.StepUntil(() => game.m_collision.GetCollisionTypeAt(swimmer.m_pos) == CT.kWater, 2);
                 g.Step();
                 Assert.True(Peek.Particles(game.RippleParticles) > 0);
                 Assert.IsType<Ripples_PS>(game.RippleParticles);
@@ -123,16 +116,16 @@ namespace Moles.Tests
 
                 // Mole 2 heads down into the hole meanwhile.
                 Mole faller = game.m_moles[1];
-                StepUntil(g, () => faller.m_pos.X <= 935, 2);
+                g.StepUntil(() => faller.m_pos.X <= 935, 2);
                 g.Press(1, Keys.Down);
-                StepUntil(g, () => faller.m_state == Mole.State.kDead, 2);
+                g.StepUntil(() => faller.m_state == Mole.State.kDead, 2);
                 Assert.Equal(CT.kHole, KilledBy(faller));
                 Assert.True(Peek.Particles(game.PuffParticles) > 0);
                 Assert.False(Awards.IsLocked(Awards.AwardName.kHoleyMoley));
 
                 g.Seconds(0.5f);
                 Assert.NotEqual(Mole.State.kDead, swimmer.m_state);
-                StepUntil(g, () => swimmer.m_state == Mole.State.kDead, 2.5f);
+                g.StepUntil(() => swimmer.m_state == Mole.State.kDead, 2.5f);
                 Assert.Equal(CT.kWater, KilledBy(swimmer));
 
                 game = Play(g, "World 2/01", DiggingGame.Rules.kFirstToN, 5, H.kHuman, H.kHuman, H.kNotPlaying, H.kNotPlaying);
@@ -159,7 +152,7 @@ namespace Moles.Tests
                 }
 
                 bomb.m_pos = moles[0].m_pos + new Vector2(60, 0);
-                StepUntil(g, () => moles[0].m_state == Mole.State.kDead, 1);
+                g.StepUntil(() => moles[0].m_state == Mole.State.kDead, 1);
                 Assert.Equal(CT.kBigExplosive, KilledBy(moles[0]));
                 Assert.False(bomb.m_active);
                 Assert.Contains(Effects.ms_activeFX, fx => fx.m_sprite != null && fx.m_isDeadly);
@@ -172,7 +165,7 @@ namespace Moles.Tests
 
                 laser.m_pos = moles[1].m_pos + new Vector2(-70, 0);
                 laser.m_vel = Vector2.Zero;
-                StepUntil(g, () => moles[1].m_state == Mole.State.kDead, 1.5f);
+                g.StepUntil(() => moles[1].m_state == Mole.State.kDead, 1.5f);
                 Assert.Equal(CT.kPredExplosive, KilledBy(moles[1]));
             });
         }

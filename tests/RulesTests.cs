@@ -143,18 +143,11 @@ namespace Moles.Tests
                 Assert.False(moles[0].m_ai.Active);
                 Assert.True(moles[0].m_waitingToPlay && moles[3].m_waitingToPlay);
 
-                StepUntil(g, () => game.GameState == DiggingGame.GamePlayingState.kIntro, 30);
+                g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kIntro, 30);
                 Assert.NotEqual(Mole.State.kDead, moles[0].m_state);
                 Assert.NotEqual(Mole.State.kDead, moles[3].m_state);
                 Assert.False(moles[3].m_ai.Active);
             });
-        }
-
-        static void StepUntil(TestGame g, Func<bool> done, float seconds)
-        {
-            for (float t = 0; t < seconds && !done(); t += 1 / 60f)
-                g.Step();
-            Assert.True(done());
         }
 
         [Fact]
@@ -169,7 +162,7 @@ namespace Moles.Tests
                 {
                     g.Seconds(1.1f);
                     g.Press(0, Keys.Up);
-                    StepUntil(g, () => game.GameState == DiggingGame.GamePlayingState.kSummary, 3);
+                    g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kSummary, 3);
                     Assert.Equal(round, moles[1].m_score);
                     Assert.Equal(0, moles[0].m_score);
                     Assert.Equal(1, moles[1].m_scoreForLastRound);
@@ -183,11 +176,11 @@ namespace Moles.Tests
                     {
                         g.Seconds(2.4f);
                         Assert.Equal(DiggingGame.GamePlayingState.kSummary, game.GameState);
-                        StepUntil(g, () => game.GameState == DiggingGame.GamePlayingState.kIntro, 0.2f);
+                        g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kIntro, 0.2f);
                     }
                 }
 
-                StepUntil(g, () => game.GameState == DiggingGame.GamePlayingState.kEndGame, 2.6f);
+                g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kEndGame, 2.6f);
                 Assert.Same(g.Resources.LoadTexture2D("Frontend/win_player2"), Peek.Get<object>(game, "m_winTexture"));
                 Assert.Null(Peek.Get<Cue>(g, "m_currentMusic").IsPlaying ? "playing" : null);
                 g.Seconds(6.5f);
@@ -210,7 +203,7 @@ namespace Moles.Tests
                 g.Press(1, Keys.Up);
                 g.Seconds(0.2f);
                 g.Press(2, Keys.Down);
-                StepUntil(g, () => game.GameState == DiggingGame.GamePlayingState.kSummary, 4);
+                g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kSummary, 4);
 
                 Assert.Equal(new[] { -2, -1, 1, 2 }, moles.Select(m => m.m_scoreForLastRound));
                 // Clamped to 0..target, and the dead mole that reached the target is held one short.
@@ -248,7 +241,7 @@ namespace Moles.Tests
                 g.Press(1, Keys.Down);
                 g.Press(1, Keys.Z);
                 Assert.Equal(DiggingGame.GamePlayingState.kSummary, game.GameState);
-                StepUntil(g, () => game.GameState == DiggingGame.GamePlayingState.kIntro, 3);
+                g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kIntro, 3);
 
                 g.Seconds(1.1f);
                 g.Press(0, Keys.Enter);

@@ -15,9 +15,7 @@ namespace Moles.Tests
         {
             g.Seconds(1.1f);
             g.Press(0, Keys.Up);
-            for (float t = 0; t < 3 && game.GameState != DiggingGame.GamePlayingState.kSummary; t += 1 / 60f)
-                g.Step();
-            Assert.Equal(DiggingGame.GamePlayingState.kSummary, game.GameState);
+            g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kSummary, 3);
         }
 
         [Fact]
