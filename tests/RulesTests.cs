@@ -135,6 +135,8 @@ namespace Moles.Tests
                 Assert.True(moles.Take(3).Sum(m => m.MyStats.Turns) > 0);
                 Assert.Contains(moles.Take(3), m => m.m_state != Mole.State.kDead);
 
+                // The players take over during play, not in the next round's intro.
+                g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kPlaying, 5);
                 TestGame.Hold(Keys.D1, Keys.Enter);
                 g.Step();
                 TestGame.Hold(Keys.D4, Keys.Enter);
