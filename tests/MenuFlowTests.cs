@@ -155,8 +155,10 @@ namespace Moles.Tests
                 g.Seconds(1);
                 Assert.Equal(FE.kLevelSelect, Peek.Menu(g));
 
+                // A step during the confirming flash leaves the chosen level as it is.
                 g.Press(0, Keys.Left);
                 g.Press(0, Keys.Z);
+                g.Press(1, Keys.Right);
                 g.Seconds(3);
                 Assert.Equal(MoleGame.GameState.kGame, Peek.Get<MoleGame.GameState>(g, "m_gameState"));
                 Assert.Equal(1, DiggingGame.Instance.m_level.GetWorld());

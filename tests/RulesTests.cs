@@ -84,15 +84,18 @@ namespace Moles.Tests
                 Mole[] moles = game.m_moles;
                 g.Seconds(1.1f);
 
-                // Invincible: a blast on top of it does not kill; the same blast kills a plain mole.
+                // Invincible: a blast on top of it does not kill; the same blast kills a plain mole,
+                // once, though it is digging into the wall at the screen's edge in that frame.
                 Collect(game, moles[0], PT.kInvincible);
                 Effects.Do(Effects.EffectType.kExplosionBig, moles[0].m_pos, 1f);
                 g.Step();
                 Assert.NotEqual(Mole.State.kDead, moles[0].m_state);
+                moles[2].m_pos.X = 1275;
                 Effects.Do(Effects.EffectType.kExplosionBig, moles[2].m_pos, 1f);
                 g.Step();
                 Assert.Equal(Mole.State.kDead, moles[2].m_state);
                 Assert.Equal(CT.kBigExplosive, Peek.Get<CT>(moles[2], "m_killedBy"));
+                Assert.Single(Peek.Get<Mole[]>(game, "m_deathOrder"), m => m == moles[2]);
 
                 // Bombs Away keeps its mole safe and drops bombs; a collected bomb blows up a plain mole.
                 Collect(game, moles[0], PT.kBombsAway);
@@ -184,11 +187,17 @@ namespace Moles.Tests
 
                 g.StepUntil(() => game.GameState == DiggingGame.GamePlayingState.kEndGame, 2.6f);
                 Assert.Same(g.Resources.LoadTexture2D("Frontend/win_player2"), Peek.Get<object>(game, "m_winTexture"));
-                Assert.Null(Peek.Get<Cue>(g, "m_currentMusic").IsPlaying ? "playing" : null);
+                Assert.Null(Peek.Get<Cue>(g, "m_currentMusic"));
                 g.Seconds(6.5f);
                 Assert.Equal(MoleGame.GameState.kFrontend, Peek.Get<MoleGame.GameState>(g, "m_gameState"));
                 Assert.Equal(FE.kMainMenu, Peek.Menu(g));
                 Assert.Equal("music00", Peek.Get<Cue>(g, "m_currentMusic").Name);
+
+                // Stopped music starts again, as a new cue, when the same track is asked for.
+                Cue stopped = Peek.Get<Cue>(g, "m_currentMusic");
+                g.StopMusic();
+                g.SetMusic("music00");
+                Assert.NotSame(stopped, Peek.Get<Cue>(g, "m_currentMusic"));
             });
         }
 
@@ -295,6 +304,13 @@ namespace Moles.Tests
 
                 Awards.Unlock(Awards.AwardName.kWetMole, moles[0]);
                 Assert.True(Awards.IsLocked(Awards.AwardName.kWetMole));
+
+                // The tenth round credited to a CPU unlocks nothing; the next one a human leads does.
+                Awards.m_awardProgress.m_roundsPlayed = 9;
+                Awards.m_awardProgress.PlayRound(moles[0]);
+                Assert.True(Awards.IsLocked(Awards.AwardName.kMP10Games));
+                Awards.m_awardProgress.PlayRound(moles[1]);
+                Assert.False(Awards.IsLocked(Awards.AwardName.kMP10Games));
 
                 // Still Alive goes to the first human in the round once it has run 30 s.
                 g.Seconds(1.1f);

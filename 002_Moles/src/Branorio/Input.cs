@@ -71,7 +71,7 @@ namespace Branorio
 
         public static bool Released(int idx, ButtonId b)
         {
-            return (FBKeyboard.KeyDown((Keys)('1' + idx)) && FBKeyboard.KeyPressed(KeyboardMap[(int)b]) ||
+            return (FBKeyboard.KeyDown((Keys)('1' + idx)) && FBKeyboard.KeyReleased(KeyboardMap[(int)b]) ||
                     FBPad.ButtonReleased((PlayerIndex)idx, PadMap[(int)b]));
         }
 
@@ -103,7 +103,7 @@ namespace Branorio
 
         public static bool Released(ButtonId b)
         {
-            return (FBKeyboard.KeyPressed(KeyboardMap[(int)b]) ||
+            return (FBKeyboard.KeyReleased(KeyboardMap[(int)b]) ||
                     FBPad.ButtonReleased(PlayerIndex.One, PadMap[(int)b]));
         }
 

@@ -223,12 +223,12 @@ namespace Moles
 			}
 			else
 			{
-				destinationRect.X = (Int32)pos.X - (Int32)(m_frame.Width*0.5f);
-				destinationRect.Y = (Int32)pos.Y - (Int32)(m_frame.Height*0.5f);
+				destinationRect.X = (Int32)pos.X - (Int32)(m_frame.Width*0.5f*m_scale);
+				destinationRect.Y = (Int32)pos.Y - (Int32)(m_frame.Height*0.5f*m_scale);
 			}
 
-			m_destinationRect.Width = (Int32)(m_frame.Width*m_scale);
-			m_destinationRect.Height = (Int32)(m_frame.Height*m_scale);
+			destinationRect.Width = (Int32)(m_frame.Width*m_scale);
+			destinationRect.Height = (Int32)(m_frame.Height*m_scale);
 
 			// Textures are loaded with pre-multipled color
 			activeSpriteBatch.Draw( m_texture, destinationRect, frameRect, col );

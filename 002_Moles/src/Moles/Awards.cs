@@ -121,12 +121,12 @@ namespace Moles
 
             m_roundsPlayed++;
 
-            if (m_roundsPlayed == 10)
+            if (m_roundsPlayed >= 10)
             {
                 Awards.Unlock(Awards.AwardName.kMP10Games, mole);
             }
 
-            if (m_roundsPlayed == 200)
+            if (m_roundsPlayed >= 200)
             {
                 Awards.Unlock(Awards.AwardName.k200Rounds, mole);
             }

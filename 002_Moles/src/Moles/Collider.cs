@@ -165,8 +165,8 @@ namespace Moles
 
             int idx = CoordAsCollisionArrayIdx(pos);
             Color col;
-            // Off-screen positions count as a wall. Index 0 also takes this path.
-            if (idx > 0)
+            // Off-screen positions count as a wall.
+            if (idx >= 0)
             {
                 col = m_colTexAsColours[idx];
             }

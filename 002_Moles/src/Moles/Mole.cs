@@ -654,6 +654,8 @@ namespace Moles
                     }
                 }
             }
+            // A blast that killed the mole above is its only death this frame.
+            if (m_state == Mole.State.kDead) return;
             switch (Ct)
             {
                 case Collider.CollisionType.kPredExplosive:

@@ -241,6 +241,7 @@ namespace Moles
         {
             if (m_currentMusic != null)
                 m_currentMusic.Stop(AudioStopOptions.Immediate);
+            m_currentMusic = null;
         }
 
         public GameTime GameTime

@@ -125,6 +125,7 @@ namespace Moles
 				case Style.kFade:
 				{
 					m_colour .A = (byte)(lerp*255f);	
+					m_destRect.Y = 0;
 					break;
 				}
 				case Style.kDrop:

@@ -13,8 +13,8 @@ namespace Moles
     class UIButtons
     {
         /// <summary>
-        /// The order here is load-bearing: the mapping to XNA buttons takes the position as a bit
-        /// index, so entries must not be reordered or inserted.
+        /// Each name is that of the XNA Buttons flag it stands for: the mapping to XNA buttons
+        /// looks the flag up by name.
         /// </summary>
         public enum Buttons
         {
@@ -52,14 +52,13 @@ namespace Moles
         static Texture2D[] ms_buttonTex;
 
         /// <summary>
-        /// Converts by position: button N becomes flag 2^N, e.g. A (11) gives 2048. This only holds
-        /// while this enum's order matches the bit order of the XNA Buttons flags.
+        /// Converts by name, e.g. A gives Buttons.A (4096), so the flags' gaps and the BigButton bit
+        /// need no care here.
         /// </summary>
         static Microsoft.Xna.Framework.Input.Buttons UIButtonToXNAButton(Buttons button)
         {
             Microsoft.Xna.Framework.Input.Buttons ret;
-            double v = Math.Pow(2.0f, (int)button);
-            ret = (Microsoft.Xna.Framework.Input.Buttons)(int)v;
+            ret = (Microsoft.Xna.Framework.Input.Buttons)Enum.Parse(typeof(Microsoft.Xna.Framework.Input.Buttons), button.ToString());
             return ret;
         }
 

@@ -96,7 +96,7 @@ namespace Moles
         public override void Update(float dt)
         {
             // A duration of 0 or less keeps the notification up until it is dismissed.
-            if (ms_blockerActive ==  false && m_duration > 0 && m_timer > 0)
+            if (ms_blockerActive ==  false && m_timer > 0)
             {
                 m_timer -= dt;
                 if (m_timer <= 0)

@@ -296,6 +296,7 @@ namespace Moles.Frontend
                         {
                             FEMenuSystem.PlaySound(FEMenuSystem.Sounds.Back);
                             m_playerState[i] = PlayerState.kSelecting;
+                            m_isCPU[i] = false;
                         }
 
                         // Confirm on a slot marked as CPU hands it back to this pad for selection

@@ -234,8 +234,8 @@ namespace Moles.Frontend
     public override void Update(float dt)
     {
       // All four pads are polled, so any player can drive the menu. Several presses in one frame
-      // are applied in order.
-      for (int i = 0; i < 4; i++)
+      // are applied in order, until a level is confirmed.
+      for (int i = 0; i < 4 && !m_levelSelected; i++)
       {
         if (Branorio.Input.AnyInputPressed(i, Branorio.Input.AnyDirection.kLeft))  
         {

@@ -58,6 +58,7 @@ namespace Moles.Frontend
         {
             // Award data is reloaded every time this menu is entered.
             Awards.LoadData();
+            m_selectionMade = false;
         }
 
         public override void Init()
@@ -90,6 +91,7 @@ namespace Moles.Frontend
                     if ( Input.Pressed( i, Input.ButtonId.kAction ) )
                     {
                         FEMenuSystem.PlaySound( FEMenuSystem.Sounds.Confirm );
+                        m_selectionMade = true;
 
                         // The cast relies on m_selectionId staying within 0..4, which the wrapping
                         // above keeps.
@@ -112,10 +114,12 @@ namespace Moles.Frontend
                                 break;
                         }
                     }
-                    // Cancel is checked after action, so both can fire in the same frame.
-                    if ( Input.Pressed( i, Input.ButtonId.kCancel ) )
+                    // Cancel counts only when action was not pressed; the first choice in a frame
+                    // stands.
+                    else if ( Input.Pressed( i, Input.ButtonId.kCancel ) )
                     {
                         FEMenuSystem.PlaySound( FEMenuSystem.Sounds.Back );
+                        m_selectionMade = true;
                         m_parent.SetMenu( FEMenuSystem.FEState.kTitleScreen );
                     }
                 }
