@@ -136,10 +136,10 @@ namespace Moles
 			m_texture[(int)Layers.kCollision] = m_contentMan.Load<Texture2D>( levelDir + "/collision" );
 
 			string path = levelDir + "/fg";
-			string pathAddFunc = path + ".xnb";
+			string xnbPath = path + ".xnb";
 			// Foreground and underground layers are optional. Null marks a missing layer, and the
 			// draw methods skip it.
-			if ( System.IO.File.Exists( pathAddFunc ) )
+			if ( System.IO.File.Exists( xnbPath ) )
 			{
 				m_texture[(int)Layers.kForeground] = m_contentMan.Load<Texture2D>( path );
 			}
@@ -149,8 +149,8 @@ namespace Moles
 			}
 
 			path = levelDir + "/underground";
-			pathAddFunc = path + ".xnb";
-			if ( System.IO.File.Exists( pathAddFunc ) )
+			xnbPath = path + ".xnb";
+			if ( System.IO.File.Exists( xnbPath ) )
 			{
 				m_texture[(int)Layers.kUnderground] = m_contentMan.Load<Texture2D>( path );
 			}

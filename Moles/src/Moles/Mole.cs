@@ -913,17 +913,17 @@ namespace Moles
                 DiggingGame.Instance.Sparkle(m_pos);
 
                 float minFlashTime = flashTime * 3.0f / 4.0f;//slowest flashing
-                float maxFlashTime1 = flashTime - minFlashTime;//fastest last period
+                float maxFlashTime = flashTime - minFlashTime;//fastest last period
 
                 float slowTime = t - minFlashTime;
                 slowTime = Math.Max(slowTime, 0);
-                float blah = slowTime / maxFlashTime1;
+                float fastFraction = slowTime / maxFlashTime;
 
-                float speed = MathHelper.Lerp(30.0f, 100.0f, blah);
+                float speed = MathHelper.Lerp(30.0f, 100.0f, fastFraction);
 
                 //flash
-                float output1 = (float)Math.Sin((double)m_powerup.Timer * speed) * 0.5f + 0.5f;
-                m_colour.A = (byte)(output1 * 255);
+                float flash = (float)Math.Sin((double)m_powerup.Timer * speed) * 0.5f + 0.5f;
+                m_colour.A = (byte)(flash * 255);
             }
             else
             {

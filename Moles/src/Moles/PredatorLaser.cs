@@ -58,10 +58,10 @@ namespace Moles
             }
             
             sinVal += (double)(dt * 1.0f);
-            double sinVal2 = Math.Sin(sinVal) * 0.5 + 0.5;
-            double sinVal3 = Math.Sin(sinVal * 7.0) * 0.5 + 0.5;
+            double slowWave = Math.Sin(sinVal) * 0.5 + 0.5;
+            double fastWave = Math.Sin(sinVal * 7.0) * 0.5 + 0.5;
             // Multiplies a slow and a fast wave, each in 0 to 1, giving a value from 0 to 96.
-            byte colVal = (byte)(sinVal2 * sinVal3 * 96.0);
+            byte colVal = (byte)(slowWave * fastWave * 96.0);
 
             // Alpha ranges from 132 to 255 (132 + 96 + 27), so it never overflows a byte and the
             // random jitter adds flicker.

@@ -313,28 +313,27 @@ namespace Moles.Frontend
                             {
                                 // The game starts only when no slot is still selecting; idle slots
                                 // do not block it.
-                                bool delEverySecondPlayer = true;
-                                int numPlayingHumanPlayers = 0;
+                                bool noneSelecting = true;
+                                int numConfirmed = 0;
                                 for (int j = 0; j < 4; ++j)
                                 {
                                     if (m_playerState[j] == PlayerState.kSelecting)
                                     {
-                                        delEverySecondPlayer = false;
+                                        noneSelecting = false;
                                     }
                                     if (m_playerState[j] == PlayerState.kConfirmed)
                                     {
-                                        // Despite the name, this counts every confirmed slot, CPU
-                                        // players included.
-                                        ++numPlayingHumanPlayers;
+                                        // Every confirmed slot counts, CPU players included.
+                                        ++numConfirmed;
                                     }
                                 }
 
-                                if (delEverySecondPlayer == true)
+                                if (noneSelecting == true)
                                 {
                                     FEMenuSystem.PlaySound(FEMenuSystem.Sounds.Confirm);
                                     // A lone player gets one CPU opponent so a round always has at
                                     // least two moles.
-                                    if(numPlayingHumanPlayers == 1)
+                                    if(numConfirmed == 1)
                                     {
                                         AddCPUPlayer();
                                         m_exitTimer = 0.5f;
