@@ -49,7 +49,7 @@ namespace Moles
                 BlendState.NonPremultiplied);
 
             // Mole sprites
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 // Assumes m_moles holds at least four entries, one per player slot.
                 DiggingGame.Instance.m_moles[i].DrawCanvasItems(MoleGame.Instance.m_spriteBatch);

@@ -172,7 +172,7 @@ namespace Moles
             }
             else
             {
-                col = CollisionColours[1];
+                col = CollisionColours[(int)CollisionType.kWall];
             }
 
             for (int i = 0; i < (int)CollisionType.kNumCollisionTypes; i++)

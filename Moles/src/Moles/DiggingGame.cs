@@ -63,9 +63,9 @@ namespace Moles
             set { m_targetScore = value; }
         }
 
-        private Mole[] m_prevRanking = new Mole[4];
+        private Mole[] m_prevRanking = new Mole[MoleGame.kMaxPlayers];
         
-        private Mole[] m_scoreRanking = new Mole[4];
+        private Mole[] m_scoreRanking = new Mole[MoleGame.kMaxPlayers];
 
         public Mole[] RankedMole
         {
@@ -73,7 +73,7 @@ namespace Moles
         }
 
 
-        private Mole[] m_deathOrder = new Mole[4];
+        private Mole[] m_deathOrder = new Mole[MoleGame.kMaxPlayers];
 
         private MidRoundStats m_midRoundStatsScreen;
 
@@ -143,11 +143,11 @@ namespace Moles
 
             m_level = new Level();
 
-            m_moles = new Mole[4];
+            m_moles = new Mole[MoleGame.kMaxPlayers];
 
-            m_scoreboards = new Scoreboard[4];
+            m_scoreboards = new Scoreboard[MoleGame.kMaxPlayers];
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_moles[i] = new Mole(i);
                 m_prevRanking[i] = m_moles[i];
@@ -189,7 +189,7 @@ namespace Moles
             Powerup.LoadSharedContent();
             HUD.LoadContent();
             Scoreboard.LoadSharedContent();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_scoreboards[i].Init(i);
             }
@@ -219,7 +219,7 @@ namespace Moles
 
         public int MaxPlayers
         {
-            get { return 4; }
+            get { return MoleGame.kMaxPlayers; }
         }
 
         public int NumPlayers
@@ -241,7 +241,7 @@ namespace Moles
 
             // All four moles load content even when fewer are playing, since all four slots are
             // always updated and drawn.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_moles[i].LoadContent();
             }
@@ -255,7 +255,7 @@ namespace Moles
 
 
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_moles[i].m_score = 0;
 
@@ -273,7 +273,7 @@ namespace Moles
 
         public void Exit()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_scoreboards[i].ForceInvisible();
             }
@@ -295,7 +295,7 @@ namespace Moles
         private void EndRound()
         {
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 // Any mole still alive at round end is recorded as dying now, after those already
                 // dead. This makes the survivor last in the death order.
@@ -315,7 +315,7 @@ namespace Moles
                 // Every round's winner gets a point
                 case DiggingGame.Rules.kFirstToN:
                     {
-                        for (int m = 0; m < 4; m++)
+                        for (int m = 0; m < MoleGame.kMaxPlayers; m++)
                         {
                             if (Mole.State.kNotPlaying != m_moles[m].m_state)
                             {
@@ -349,7 +349,7 @@ namespace Moles
                 // each death gives different numbers of points
                 case DiggingGame.Rules.kUpAndDown:
                     {
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                         {
                             // This reads every death slot, so all four must be filled.
                             // PrepareRound fills them for non-players and the top of EndRound
@@ -396,7 +396,7 @@ namespace Moles
             }
 
             // snapshot the ranking
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 // Previous order, kept before the scores are re-sorted.
                 m_prevRanking[i] = m_scoreRanking[i];
@@ -406,7 +406,7 @@ namespace Moles
             Mole prevWinner = m_scoreRanking[0];
 
             // sort the ranking by score
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 // Descending bubble sort. The strict < leaves tied moles in their previous order,
                 // so a tie never unseats the current leader.
@@ -437,7 +437,7 @@ namespace Moles
 
             // Equal scores share a rank. For example, scores 3,3,1,0 give ranks 0,0,1,2.
             // RankingPositionCount is indexed by list position, not shared rank.
-            for (int i = 1; i < 4; i++)
+            for (int i = 1; i < MoleGame.kMaxPlayers; i++)
             {
                 if (m_scoreRanking[i].m_score != m_scoreRanking[i - 1].m_score)
                 {
@@ -462,7 +462,7 @@ namespace Moles
             // add the inhabitants
             if (m_level.LoadContent(m_levelName))
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                 {
                     m_entities.Add(m_moles[i]);
                 }
@@ -473,7 +473,7 @@ namespace Moles
             m_collision.Clear();
             m_canvas.Clear();
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_moles[i].Initialize(m_level);
                 // Death slots are cleared before non-players are registered, so non-players always
@@ -484,7 +484,7 @@ namespace Moles
             // Non-players are recorded as already dead so up-and-down scoring and the live-player
             // count see only real participants.
             m_nextDeathPointer = 0;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 if (Mole.State.kNotPlaying == m_moles[i].m_state)
                 {
@@ -516,7 +516,7 @@ namespace Moles
                 {
                     // this joyous occasion must be Awarded
 
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                     {
                         if (Mole.State.kNotPlaying != m_moles[i].m_state)
                         {
@@ -532,7 +532,7 @@ namespace Moles
 
         public void RestartRound()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_moles[i].Stop();
             }
@@ -548,13 +548,13 @@ namespace Moles
             int check = 0;
 
             // is this guy already known on our death list?
-             if (m_nextDeathPointer >= 4)
+             if (m_nextDeathPointer >= MoleGame.kMaxPlayers)
              {
                  check++;
                  return;
              }
              
-             for (int i = 0; i < 4; i++)
+             for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 if (m_deathOrder[i] == mole)
                 {
@@ -594,7 +594,7 @@ namespace Moles
             {
                 StorageContainer container = device.OpenContainer("HolyMoley");
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                 {
                     string path = System.IO.Path.Combine(container.Path, "MoleStats_" + i + ".xml");
 
@@ -629,7 +629,7 @@ namespace Moles
             {
                 StorageContainer container = device.OpenContainer("HolyMoley");
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                 {
                     string path = System.IO.Path.Combine(container.Path, "MoleStats_" + i + ".xml");
 
@@ -664,7 +664,7 @@ namespace Moles
                 m_entities[i].Update(deltaTime);
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_scoreboards[i].Update(deltaTime);
             }
@@ -697,7 +697,7 @@ namespace Moles
                     UpdateMultiPlayer(deltaTime);
 
                     // any human player may pause the game
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                     {
                         if (Mole.State.kNotPlaying != m_moles[i].m_state
                             && !m_moles[i].m_waitingToPlay
@@ -712,7 +712,7 @@ namespace Moles
                     for (int i = 0; i < kNumPowerups; i++)
                     {
                         m_powerups[i].Update(deltaTime);
-                        for (int j = 0; j < 4; j++)
+                        for (int j = 0; j < MoleGame.kMaxPlayers; j++)
                         {
                             if (Mole.State.kNotPlaying != m_moles[j].m_state)
                             {
@@ -750,7 +750,7 @@ namespace Moles
                     {
                         // update some progress first (only the current player) - here, because it's where we lose diegetic context
                         {
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                             {
                                 if (Mole.State.kNotPlaying != m_moles[i].m_state)
                                 {
@@ -774,7 +774,7 @@ namespace Moles
 
                             m_midRoundStatsScreen.Hide();
 
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                             {
                                 m_scoreboards[i].m_drawMe = false;
                             }
@@ -920,7 +920,7 @@ namespace Moles
             // first mole still in the game.
             if (m_stateTimer > 30.0f)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                 {
                     if (Mole.State.kNotPlaying != m_moles[i].m_state)
                     {
@@ -932,7 +932,7 @@ namespace Moles
 
             // count remaining players
             int numPlaying = 0;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 if (Mole.State.kNotPlaying != m_moles[i].m_state)
                 {
@@ -996,7 +996,7 @@ namespace Moles
 
         public void DrawCollision()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_moles[i].DrawCollision();
             }
@@ -1021,7 +1021,7 @@ namespace Moles
             sb.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, MoleGame.ms_cameraMatrix);
             {
                 // our fine friends tunnelling away
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                 {
                     m_moles[i].DrawUnderground(sb);
                 }
@@ -1088,7 +1088,7 @@ namespace Moles
             sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, ms_mirrorSampler, null, null);
             {
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                 {
                     m_scoreboards[i].Draw(sb);
                 }

@@ -36,7 +36,7 @@ namespace Moles
     {
       Mole[] moles = DiggingGame.Instance.m_moles;
       // Assumes exactly four moles. Players not playing see a Start prompt instead of a score.
-      for (int i = 0; i < 4; i++)
+      for (int i = 0; i < MoleGame.kMaxPlayers; i++)
       {
         if (moles[i].m_state == Mole.State.kNotPlaying)
         {

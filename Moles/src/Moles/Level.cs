@@ -58,12 +58,12 @@ namespace Moles
 		public Level()
 		{
 			// These defaults stay in place until a level file supplies its own start positions.
-			m_playerStartPos = new Vector2[4];
+			m_playerStartPos = new Vector2[MoleGame.kMaxPlayers];
 			m_playerStartPos[0] = new Vector2( 233, 110 );
 			m_playerStartPos[1] = new Vector2( 233 + 855, 110 );
 			m_playerStartPos[2] = new Vector2( 233 - 69, 110 + 432 );
 			m_playerStartPos[3] = new Vector2( 233 + 869, 110 + 445 );
-			m_texture = new Texture2D[4];
+			m_texture = new Texture2D[(int)Layers.kNumLayers];
 			m_contentMan = new ContentManager( Moles.MoleGame.Instance.Services );
 		}
 
@@ -82,15 +82,15 @@ namespace Moles
 				int world = Int16.Parse( substr );
 				if ( world <= 0 )
 				{
-					world = ms_rand.Next( 4 ) + 1;
+					world = ms_rand.Next( MoleGame.kNumWorlds ) + 1;
 				}
 
-				int levelId = ms_rand.Next( 6 );
+				int levelId = ms_rand.Next( Frontend.LevelSelect.kMaxNumLevelsPerPage );
 				// Keeps drawing level ids 0 to 5 until an available one comes up, so the chosen
 				// world needs at least one available level.
 				while ( !Frontend.LevelSelect.ms_levelAvailable[world - 1, levelId] )
 				{
-					levelId = ms_rand.Next( 6 );
+					levelId = ms_rand.Next( Frontend.LevelSelect.kMaxNumLevelsPerPage );
 				}
 				string path = Moles.MoleGame.Instance.m_frontend.TheLevelSelect.GetPath( world, levelId );
 				return path;
@@ -161,7 +161,7 @@ namespace Moles
 
 			LevelData data = m_contentMan.Load<LevelData>( levelDir + "/level" );
 
-			for ( int i = 0; i < 4; i++ )
+			for ( int i = 0; i < MoleGame.kMaxPlayers; i++ )
 			{
 				if ( i < data.StartPositions.Length )
 				{

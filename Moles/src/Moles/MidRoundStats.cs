@@ -44,10 +44,10 @@ namespace Moles
             Vector2 offset = new Vector2(0, 72);
             Vector2 firstPos = new Vector2(640, 180);
 
-            m_molePositions = new Vector2[4];
-            m_height = new float[4];
-            m_targetHeight = new float[4];
-            for (int i = 0; i < 4; i++)
+            m_molePositions = new Vector2[MoleGame.kMaxPlayers];
+            m_height = new float[MoleGame.kMaxPlayers];
+            m_targetHeight = new float[MoleGame.kMaxPlayers];
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 m_molePositions[i] = firstPos + offset * i;
                 m_height[i] = 0;
@@ -60,8 +60,8 @@ namespace Moles
 
         public void LoadContent(ResourceManager rm)
         {
-            m_podiumTex = new Texture2D[4, (int)Section.NumSections];
-            for (int i = 0; i < 4; i++)
+            m_podiumTex = new Texture2D[MoleGame.kNumWorlds, (int)Section.NumSections];
+            for (int i = 0; i < MoleGame.kNumWorlds; i++)
             {
                 m_podiumTex[i, (int)Section.Top] = rm.LoadTexture2D("Levels/Multiplayer/World " + (i + 1) + "/common/podiumTop");
                 m_podiumTex[i, (int)Section.Mid] = rm.LoadTexture2D("Levels/Multiplayer/World " + (i + 1) + "/common/podiumMid");
@@ -90,13 +90,13 @@ namespace Moles
 
             // Counts only playing moles, so pop-ups line up with the columns Draw produces.
             int columnToPutThisbodyOn = 0;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 if (DiggingGame.Instance.m_moles[i].m_state != Mole.State.kNotPlaying)
                 {
                     // Rank 0 gets 200 * 3 / 4 = 150, rank 3 gets 0; the column eases toward this
                     // in Update.
-                    m_targetHeight[i] = m_maxHeight / 4 * (4 - 1 - DiggingGame.Instance.m_moles[i].m_overallGameRank);
+                    m_targetHeight[i] = m_maxHeight / MoleGame.kMaxPlayers * (MoleGame.kMaxPlayers - 1 - DiggingGame.Instance.m_moles[i].m_overallGameRank);
                     Mole aMole = DiggingGame.Instance.m_moles[i];
                     if ( aMole.m_scoreForLastRound != 0 )
                     {
@@ -127,7 +127,7 @@ namespace Moles
 
         public override void Update(float dt)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 // Frame-based easing: each Update closes 5% of the gap, so speed follows frame
                 // rate rather than dt.
@@ -146,7 +146,7 @@ namespace Moles
 
             Vector2 hatOffset = new Vector2(32, -24);
             int columnToDrawOn = 0;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 Mole aMole = DiggingGame.Instance.m_moles[i];
                 if (aMole.m_state != Mole.State.kNotPlaying)

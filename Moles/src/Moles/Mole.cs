@@ -190,7 +190,7 @@ namespace Moles
             
             m_overallGameRank = -1;
 
-            int collisionId = 2 + m_playerId;
+            int collisionId = (int)Collider.CollisionType.kMole0 + m_playerId;
             m_collisionColour = Collider.CollisionColour[collisionId];
             
             m_ai = new CPUPlayer(this);
@@ -262,7 +262,7 @@ namespace Moles
             m_collisionSize = new Vector2(m_sharedCollisionTex.Width, m_sharedCollisionTex.Height);
             m_collisionHalfSize = m_collisionSize/2.0f;
 
-            ms_mudblob = new Texture2D[4];
+            ms_mudblob = new Texture2D[MoleGame.kNumWorlds];
             ms_mudblob[0] = rm.LoadTexture2D("Levels/Multiplayer/World 1/common/blob");
             ms_mudblob[1] = rm.LoadTexture2D("Levels/Multiplayer/World 2/common/blob");
             ms_mudblob[2] = rm.LoadTexture2D("Levels/Multiplayer/World 3/common/blob");
@@ -823,7 +823,7 @@ namespace Moles
                     break;
                 case Powerup.Type.kConversion:
                     //change to player's tex
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < MoleGame.kMaxPlayers; i++)
                     {
                         if (DiggingGame.Instance.m_moles[i].m_state != Mole.State.kNotPlaying && DiggingGame.Instance.m_moles[i].m_state != Mole.State.kDead)
                         {

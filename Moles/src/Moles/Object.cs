@@ -105,7 +105,7 @@ namespace Moles
         Color texColour = m_colTexAsColours[colIdx];
 
         // Compare colour with re-mappable list
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < (int)Collider.CollisionType.kNumCollisionTypes; i++)
         {
           if (texColour.R == Collider.CollisionColours[i].R &&
               texColour.G == Collider.CollisionColours[i].G &&

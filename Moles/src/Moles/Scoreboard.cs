@@ -49,7 +49,7 @@ namespace Moles
         {
             ResourceManager resources = MoleGame.Instance.Resources;
 
-            ms_bgTextures = new Texture2D[ 4 ];
+            ms_bgTextures = new Texture2D[ MoleGame.kMaxPlayers ];
             ms_bgTextures[0] = resources.LoadTexture2D( "UI/scoreBGBlue" );
             ms_bgTextures[1] = resources.LoadTexture2D( "UI/scoreBGYellow" );
             ms_bgTextures[2] = resources.LoadTexture2D( "UI/scoreBGGreen" );

@@ -50,7 +50,7 @@ namespace Moles
         //1 = 2nd place
         //2 = 3rd place
         //3 = 4th place
-        public long[] RankingPositionCount = new long[4];
+        public long[] RankingPositionCount = new long[MoleGame.kMaxPlayers];
 
         //0 = null
         //1 = walls
@@ -72,7 +72,7 @@ namespace Moles
         public long[] PickupTypeCount = new long[8];
 
         //as indexed by the player number, reveal which characters have been used the most
-        public long[] CharacterUseCount = new long[5];
+        public long[] CharacterUseCount = new long[MoleGame.kMaxCharacters];
 
         /// <summary>
         /// Public parameterless constructor; the arrays come from their field initializers, so a

@@ -111,7 +111,7 @@ namespace Moles.Frontend
                 m_awards[i].Update(dt);    
             }
 
-            for (int playerID = 0; playerID < 4; playerID++)
+            for (int playerID = 0; playerID < MoleGame.kMaxPlayers; playerID++)
             {
                 if (!m_selectionMade)
                 {

@@ -72,19 +72,19 @@ namespace Moles.Frontend
         public CharacterSelect(FEMenuSystem m) : base(m)
         {
             // Dimensions 4 by 5 by 2 index slot, character and a third variant.
-            m_CharTex = new Texture2D[4, 5, 2];
-            m_pos = new Vector2[4];
-            m_playerState = new PlayerState[4];
-            m_selectedCharacter = new int[4];
-            m_isCPU = new bool[4];
-            m_cpuTex = new Texture2D[4];
-            m_newCpuTex = new Texture2D[4];
-            m_pressStartTex = new Texture2D[4];
+            m_CharTex = new Texture2D[MoleGame.kMaxPlayers, MoleGame.kMaxCharacters, 2];
+            m_pos = new Vector2[MoleGame.kMaxPlayers];
+            m_playerState = new PlayerState[MoleGame.kMaxPlayers];
+            m_selectedCharacter = new int[MoleGame.kMaxPlayers];
+            m_isCPU = new bool[MoleGame.kMaxPlayers];
+            m_cpuTex = new Texture2D[MoleGame.kMaxPlayers];
+            m_newCpuTex = new Texture2D[MoleGame.kMaxPlayers];
+            m_pressStartTex = new Texture2D[MoleGame.kMaxPlayers];
 
             PlayerWindow.InitStatics();
-            m_windows = new PlayerWindow[4];
+            m_windows = new PlayerWindow[MoleGame.kMaxPlayers];
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 // Slots are 320 pixels wide side by side, so slot 3 starts at x = 960.
                 m_pos[i] = new Vector2(i * 320, 0);
@@ -94,7 +94,7 @@ namespace Moles.Frontend
                 m_windows[i] = new PlayerWindow(i, 51 + 320 * i, 150);
             }
 
-            m_flashers = new Flasher[4];
+            m_flashers = new Flasher[MoleGame.kMaxPlayers];
             m_flashers[0] = new Flasher(55, 157, 208, 409);
             m_flashers[1] = new Flasher(375, 157, 208, 409);
             m_flashers[2] = new Flasher(695, 157, 208, 409);
@@ -120,7 +120,7 @@ namespace Moles.Frontend
 
             PlayerWindow.LoadSharedContent(rm);
 
-            for (int i = 0; i < 4; ++i )
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i )
             {
                 m_cpuTex[i] = rm.LoadTexture2D("FrontEnd/CPU_" + i);
                 m_newCpuTex[i] = rm.LoadTexture2D("FrontEnd/newCPU_" + i);
@@ -138,13 +138,13 @@ namespace Moles.Frontend
             // after construction takes effect.
             if (!Guide.IsTrialMode)
             {
-                for (int i = 0; i < 5; ++i)
+                for (int i = 0; i < MoleGame.kMaxCharacters; ++i)
                 {
                     ms_characterAvailable[i] = true;
                 }
             }
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 m_playerState[i] = PlayerState.kIdle;
                 m_isCPU[i] = false;
@@ -153,7 +153,7 @@ namespace Moles.Frontend
 
             // Slots are cleared on entry, but the selected characters are kept so each player
             // starts on their last pick.
-            m_numEmptySlots = 4;
+            m_numEmptySlots = MoleGame.kMaxPlayers;
             m_exitToNext = false;
         }
 
@@ -164,7 +164,7 @@ namespace Moles.Frontend
         public override void Exit()
         {
             int numPlaying = 0;
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 if (m_playerState[i] == PlayerState.kConfirmed) 
                     ++numPlaying;
@@ -207,9 +207,9 @@ namespace Moles.Frontend
             m_startAlphaTick += (double)(dt * 3.0f);
             m_startAlpha = (byte)(Math.Sin(m_startAlphaTick) * 96.0 + 160.0);
 
-            m_numEmptySlots = 4;
+            m_numEmptySlots = MoleGame.kMaxPlayers;
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 m_windows[i].Update(dt);
 
@@ -247,7 +247,7 @@ namespace Moles.Frontend
                             ++m_selectedCharacter[i];
                             // Wraps through the five characters; locked ones can be browsed but
                             // not confirmed.
-                            if (m_selectedCharacter[i] >= 5)
+                            if (m_selectedCharacter[i] >= MoleGame.kMaxCharacters)
                             {
                                 m_selectedCharacter[i] = 0;
                             }
@@ -262,7 +262,7 @@ namespace Moles.Frontend
                             --m_selectedCharacter[i];
                             if (m_selectedCharacter[i] < 0)
                             {
-                                m_selectedCharacter[i] = 4;
+                                m_selectedCharacter[i] = MoleGame.kMaxCharacters - 1;
                             }
 
                             m_windows[i].Select(m_selectedCharacter[i], false);
@@ -315,7 +315,7 @@ namespace Moles.Frontend
                                 // do not block it.
                                 bool noneSelecting = true;
                                 int numConfirmed = 0;
-                                for (int j = 0; j < 4; ++j)
+                                for (int j = 0; j < MoleGame.kMaxPlayers; ++j)
                                 {
                                     if (m_playerState[j] == PlayerState.kSelecting)
                                     {
@@ -363,17 +363,17 @@ namespace Moles.Frontend
         /// </summary>
         private void AddCPUPlayer()
         {
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 if (m_playerState[i] == PlayerState.kIdle)
                 {
                     FEMenuSystem.PlaySound(FEMenuSystem.Sounds.Finalise);
-                    m_selectedCharacter[i] = DiggingGame.ms_rand.Next(5);
+                    m_selectedCharacter[i] = DiggingGame.ms_rand.Next(MoleGame.kMaxCharacters);
                     // Rerolls until an unlocked character is drawn; at least one must stay true or
                     // this never ends.
                     while (ms_characterAvailable[m_selectedCharacter[i]] == false)
                     {
-                        m_selectedCharacter[i] = DiggingGame.ms_rand.Next(5);
+                        m_selectedCharacter[i] = DiggingGame.ms_rand.Next(MoleGame.kMaxCharacters);
                     }
                     m_playerState[i] = PlayerState.kConfirmed;
                     m_windows[i].StartSelecting(m_selectedCharacter[i]);
@@ -384,7 +384,7 @@ namespace Moles.Frontend
                 }
             }
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 if (m_isCPU[i] && m_playerState[i] == PlayerState.kConfirmed)
                 {
@@ -400,7 +400,7 @@ namespace Moles.Frontend
         {
             activeSB.Draw(m_bgTexture, new Vector2(0, 0), Color.White);
             
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 m_windows[i].Draw(activeSB, m_playerState[i] == PlayerState.kConfirmed);
                 if (m_playerState[i] != PlayerState.kIdle)
@@ -433,7 +433,7 @@ namespace Moles.Frontend
 
             bool allConfirmed = true;
             bool allIdle = true;
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 if (m_playerState[i] != PlayerState.kIdle)
                 {
@@ -448,7 +448,7 @@ namespace Moles.Frontend
             // Press start shows only when nobody is selecting and at least one slot is active.
             if (allConfirmed == true && allIdle == false)
             {
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
                 {
                     if (m_playerState[i] == PlayerState.kConfirmed && m_isCPU[i] == false)
                     {

@@ -123,7 +123,7 @@ namespace Moles.Frontend
 
             // Reads all four player inputs, so any player can steer the menu. Several presses in
             // one frame all apply.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < MoleGame.kMaxPlayers; i++)
             {
                 if (m_selectionMade == false)
                 {

@@ -85,15 +85,15 @@ namespace Moles.Frontend
     //
     public override void LoadContent(ResourceManager rm)
     {
-      m_bgTextures = new Texture2D[5];
+      m_bgTextures = new Texture2D[kMaxNumPages];
       m_bgTextures[0] = rm.LoadTexture2D("FrontEnd/fe_levelSelectSpecial");
       m_bgTextures[1] = rm.LoadTexture2D("FrontEnd/fe_levelSelectGrass");
       m_bgTextures[2] = rm.LoadTexture2D("FrontEnd/fe_levelSelectWood");
       m_bgTextures[3] = rm.LoadTexture2D("FrontEnd/fe_levelSelectSnow");
       m_bgTextures[4] = rm.LoadTexture2D("FrontEnd/fe_levelSelectDesert");
 
-      m_bgTexturePos = new Vector2[5];
-      for (int i = 0; i < 5; i++)
+      m_bgTexturePos = new Vector2[kMaxNumPages];
+      for (int i = 0; i < kMaxNumPages; i++)
       {
         // Each page's background sits one screen width further right; sliding m_drawOffset brings
         // the current page into view.
@@ -108,9 +108,9 @@ namespace Moles.Frontend
       if (!Guide.IsTrialMode)
       {
         // Outside Trial Mode, every level is available!
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < kMaxNumWorlds; i++)
         {
-          for (int j = 0; j < 6; j++)
+          for (int j = 0; j < kMaxNumLevelsPerPage; j++)
           {
             ms_levelAvailable[i,j] = true;
           }
@@ -142,7 +142,7 @@ namespace Moles.Frontend
       int currPage = 0; // Randoms...
       Vector2 pageOffset = new Vector2(currPage * MoleGame.kScreen.X, 0);
       // The random page gets only positions here; textures and paths are filled in below.
-      for (int j = 0; j < 6; j++) // only 6...
+      for (int j = 0; j < kMaxNumLevelsPerPage; j++)
       {
 
         m_previews[currPage, j] = new ItemPreview();
@@ -235,7 +235,7 @@ namespace Moles.Frontend
     {
       // All four pads are polled, so any player can drive the menu. Several presses in one frame
       // are applied in order, until a level is confirmed.
-      for (int i = 0; i < 4 && !m_levelSelected; i++)
+      for (int i = 0; i < MoleGame.kMaxPlayers && !m_levelSelected; i++)
       {
         if (Branorio.Input.AnyInputPressed(i, Branorio.Input.AnyDirection.kLeft))  
         {
@@ -244,7 +244,7 @@ namespace Moles.Frontend
           // The selection is 0..5 in a 3-column grid. Stepping left out of column 0 moves to the
           // previous page, column 2 (e.g. 3 -> 2 -> +3 = 5). On page 0 it undoes the step instead.
           m_selectedLevel--;
-          if (((m_selectedLevel+1) % 3) == 0)
+          if (((m_selectedLevel+1) % kNumLevelsPerRow) == 0)
           {
             m_currentPage--;
             if (m_currentPage < 0)
@@ -254,7 +254,7 @@ namespace Moles.Frontend
             }
             else
             {
-              m_selectedLevel += 3;
+              m_selectedLevel += kNumLevelsPerRow;
             }
 
           }
@@ -267,7 +267,7 @@ namespace Moles.Frontend
 
           // Stepping right off column 2 wraps to column 0 of the next page (e.g. 2 -> 3 -> 0).
           // Past the last page the step is undone.
-          if ((m_selectedLevel % 3) == 0)
+          if ((m_selectedLevel % kNumLevelsPerRow) == 0)
           {
             m_currentPage++;
             if ( (m_currentPage >= kMaxNumPages) || (m_previews[m_currentPage,0] == null) )
@@ -277,7 +277,7 @@ namespace Moles.Frontend
             }
             else
             {
-              m_selectedLevel-=3;
+              m_selectedLevel-=kNumLevelsPerRow;
             }
           }
 
@@ -285,16 +285,16 @@ namespace Moles.Frontend
 
 
         // Clamp...:
-        m_currentPage = (int)MathHelper.Clamp((float)m_currentPage, 0, 4);
+        m_currentPage = MathHelper.Clamp(m_currentPage, 0, kMaxNumPages - 1);
 
         if (Branorio.Input.AnyInputPressed(i, Branorio.Input.AnyDirection.kDown))
         {
           FEMenuSystem.PlaySound(FEMenuSystem.Sounds.Navigate);
 
           // Down and up only toggle between the two rows; they never change page.
-          if (m_selectedLevel < 3)
+          if (m_selectedLevel < kNumLevelsPerRow)
           {
-            m_selectedLevel += 3;
+            m_selectedLevel += kNumLevelsPerRow;
           }
         }
 
@@ -302,9 +302,9 @@ namespace Moles.Frontend
         {
           FEMenuSystem.PlaySound(FEMenuSystem.Sounds.Navigate);
 
-          if (m_selectedLevel >= 3)
+          if (m_selectedLevel >= kNumLevelsPerRow)
           {
-            m_selectedLevel -= 3;
+            m_selectedLevel -= kNumLevelsPerRow;
           }
         }
 
@@ -429,7 +429,7 @@ namespace Moles.Frontend
 
     public override void Draw(SpriteBatch activeSB)
     {
-      for (int i = 0; i < 5; i++)
+      for (int i = 0; i < kMaxNumPages; i++)
       {
         activeSB.Draw(m_bgTextures[i], (m_bgTexturePos[i] + m_drawOffset), Color.White);
       }

@@ -69,7 +69,7 @@ namespace Moles.Frontend
         {
             // Each player's input is handled in turn within one frame. Two players pressing down
             // together move the cursor two steps.
-            for ( int i = 0; i < 4; i++ )
+            for ( int i = 0; i < MoleGame.kMaxPlayers; i++ )
             {
                 if ( !m_selectionMade )
                 {

@@ -35,7 +35,7 @@ namespace Moles.Frontend
         {
             // Each player is checked separately, so two presses in one frame play the sound and
             // call SetMenu twice.
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 if (Branorio.Input.Pressed(i, Branorio.Input.ButtonId.kAction))
                 {
@@ -102,7 +102,7 @@ namespace Moles.Frontend
         /// </summary>
         public override void Update(float dt)
         {
-            for( int i = 0; i < 4; ++i)
+            for( int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 if( Branorio.Input.Pressed(i, Branorio.Input.ButtonId.kAction))
                 {

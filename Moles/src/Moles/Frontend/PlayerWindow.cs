@@ -39,11 +39,11 @@ namespace Moles.Frontend
 		/// </summary>
 		public static void InitStatics()
 		{
-			ms_charSheet = new Texture2D[5];
-			ms_charRect = new Rectangle[4,2];
-			ms_playerDestRect = new Rectangle[4];
+			ms_charSheet = new Texture2D[MoleGame.kMaxCharacters];
+			ms_charRect = new Rectangle[MoleGame.kMaxPlayers,2];
+			ms_playerDestRect = new Rectangle[MoleGame.kMaxPlayers];
 
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
 			{
 				ms_charRect[i,0] = new Rectangle(i * 218,   0, 218, 420);
 				ms_charRect[i,1] = new Rectangle(i * 218, 420, 218, 420);
@@ -55,7 +55,7 @@ namespace Moles.Frontend
 
 		public static void LoadSharedContent(ResourceManager rm)
 		{
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < MoleGame.kMaxCharacters; i++)
 				ms_charSheet[i] = rm.LoadTexture2D("FrontEnd/Moles/fe_mole" + (i+1));
 
 			ms_lockTex = rm.LoadTexture2D("FrontEnd/fe_charSelectLocked");
@@ -83,7 +83,7 @@ namespace Moles.Frontend
 			m_belowSelection = selection + 1;
 			m_belowSelection = selection - 1;
 			if (m_belowSelection < 0)
-				m_belowSelection = 4;
+				m_belowSelection = MoleGame.kMaxCharacters - 1;
 
 			m_timer = m_duration;
 			m_goingDown = false;
@@ -118,12 +118,12 @@ namespace Moles.Frontend
 			m_selection = id;
 
 			m_aboveSelection = id + 1;
-			if (m_aboveSelection >= 5)
+			if (m_aboveSelection >= MoleGame.kMaxCharacters)
 				m_aboveSelection = 0;
 
 			m_belowSelection = id - 1;
 			if (m_belowSelection < 0)
-				m_belowSelection = 4;
+				m_belowSelection = MoleGame.kMaxCharacters - 1;
 
 			m_timer = m_duration;
 			m_goingDown = goDown;

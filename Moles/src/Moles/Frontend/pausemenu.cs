@@ -35,18 +35,18 @@ namespace Moles.Frontend
 
         string[] m_options = { "Resume", "Restart", "Quit" };
 
-        Vector2[] m_textPos = new Vector2[3];
+        Vector2[] m_textPos = new Vector2[(int)Options.kNumOptions];
         /// <summary>
         /// Cursor anchor per option; the entry is picked by casting the selected option to an
         /// index, so it must match the Options order.
         /// </summary>
-        Vector2[] m_molePos = new Vector2[3];
+        Vector2[] m_molePos = new Vector2[(int)Options.kNumOptions];
         Vector2 m_molePosOffset = new Vector2(16.0f, 0.0f);
 
         /// <summary>
         /// One cursor per player slot, indexed 0 to 3 like DiggingGame.Instance.m_moles.
         /// </summary>
-        Options[] m_selectedOption = new Options[4];
+        Options[] m_selectedOption = new Options[MoleGame.kMaxPlayers];
 
         public PauseMenu()
         {
@@ -68,7 +68,7 @@ namespace Moles.Frontend
             m_pausedByPlayer = pausedByPlayer;
 
             // Every cursor starts on Resume, so a stray action press just unpauses.
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 m_selectedOption[i] = Options.kResume;
 
@@ -86,7 +86,7 @@ namespace Moles.Frontend
 
             bool resume = false;
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 // Slots that are not playing get no cursor and their pads cannot control the menu.
                 if (DiggingGame.Instance.m_moles[i].m_state != Mole.State.kNotPlaying)
@@ -157,7 +157,7 @@ namespace Moles.Frontend
         {
             base.Draw(activeSB);
 
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < (int)Options.kNumOptions; ++i)
             {
 
                 activeSB.DrawString(MoleGame.Instance.m_fontGameSmall, m_options[i], m_pos + m_textPos[i], m_colour);
@@ -165,7 +165,7 @@ namespace Moles.Frontend
             }
 
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < MoleGame.kMaxPlayers; ++i)
             {
                 if (DiggingGame.Instance.m_moles[i].m_state != Mole.State.kNotPlaying)
                 {
