@@ -106,8 +106,6 @@ namespace Moles
 
         public void Update(float dt)
         {
-            var gp1 = GamePad.GetState(PlayerIndex.One);
-
             // Pressing R rebuilds the map from the level.
             if (Keyboard.GetState().IsKeyDown(Keys.R) == true)
             {

@@ -336,7 +336,7 @@ namespace Moles
                                     // The winner banner file is numbered from 1, so PlayerID 0
                                     // loads win_player1.
                                     m_winTexture = 
-                                        MoleGame.Instance.Resources.LoadTexture2D("Frontend/win_player" + (int)(m_moles[m].PlayerID + 1));
+                                        MoleGame.Instance.Resources.LoadTexture2D("Frontend/win_player" + (m_moles[m].PlayerID + 1));
                                     m_moles[m].MyStats.GamesWon++;
                                     m_endofGame = true;
                                 }
@@ -363,7 +363,7 @@ namespace Moles
 
                                 // Keeps up-and-down totals within 0..target. For example, 1 - 2
                                 // becomes 0, and 4 + 2 with a target of 5 becomes 5.
-                                m_deathOrder[i].m_score = (int)MathHelper.Clamp((float)m_deathOrder[i].m_score, 0.0f, (float)m_targetScore);
+                                m_deathOrder[i].m_score = MathHelper.Clamp(m_deathOrder[i].m_score, 0, m_targetScore);
                                 if (Mole.State.kDead != m_deathOrder[i].m_state)
                                 {
                                     if (m_deathOrder[i].m_score >= m_targetScore)
@@ -371,7 +371,7 @@ namespace Moles
                                         m_deathOrder[i].MyStats.GamesWon++;
 
                                         m_winTexture =
-                                            MoleGame.Instance.Resources.LoadTexture2D("Frontend/win_player" + (int)(m_deathOrder[i].PlayerID + 1));
+                                            MoleGame.Instance.Resources.LoadTexture2D("Frontend/win_player" + (m_deathOrder[i].PlayerID + 1));
                                         
                                         m_endofGame = true;
                                     }

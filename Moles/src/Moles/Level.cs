@@ -92,8 +92,7 @@ namespace Moles
 				{
 					levelId = ms_rand.Next( Frontend.LevelSelect.kMaxNumLevelsPerPage );
 				}
-				string path = Moles.MoleGame.Instance.m_frontend.TheLevelSelect.GetPath( world, levelId );
-				return path;
+				return Moles.MoleGame.Instance.m_frontend.TheLevelSelect.GetPath( world, levelId );
 			}
 
 			return from;

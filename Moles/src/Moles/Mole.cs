@@ -468,10 +468,6 @@ namespace Moles
                 m_queuedMove = Input.AnyDirection.kNone;
             }
   
-            int nanCount = 0;
-            if (float.IsNaN(m_vel.X)) nanCount++;
-            if (float.IsNaN(m_vel.Y)) nanCount++;
-
             if (FBKeyboard.KeyPressed(Keys.P))
             {
                 DiggingGame.Instance.DoPuff(m_pos + new Vector2(0, 0));
@@ -907,7 +903,6 @@ namespace Moles
 
             float t = m_powerup.Timer;
 
-            float d = m_powerup.Duration;
             if (t < flashTime)
             {
                 DiggingGame.Instance.Sparkle(m_pos);
@@ -976,7 +971,6 @@ namespace Moles
                 {
                     case Powerup.Type.kSpeedUp:
                         int dir = (int)m_state - 1;
-                        Vector2 dirOffset = Vector2.Zero;
 
                         if (dir >= 0 && dir < 4)
                         {

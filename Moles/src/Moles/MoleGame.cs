@@ -285,8 +285,7 @@ namespace Moles
                     {
                         m_game.Exit();
                         m_frontend.Enter();
-                        string cue = "music00";
-                        Instance.SetMusic(cue);
+                        Instance.SetMusic("music00");
                     }
                     if (m_nextGameState == GameState.kGame)
                     {

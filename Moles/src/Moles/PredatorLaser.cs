@@ -32,10 +32,7 @@ namespace Moles
                 Vector2 offX = new Vector2(vNorm.X * m_texHalfSize.X, 0);
                 Vector2 offY = new Vector2(0, vNorm.Y * m_texHalfSize.Y);
 
-                Collider.CollisionType ct = Collider.CollisionType.kNotTested;
-
-
-                ct = DiggingGame.Instance.m_collision.GetCollisionTypeAt(m_pos + offX);
+                Collider.CollisionType ct = DiggingGame.Instance.m_collision.GetCollisionTypeAt(m_pos + offX);
                 if (ct == Collider.CollisionType.kWall || ct == Collider.CollisionType.kHole)
                 {
                     // On a hit the axis is reflected and the object is moved one extra step to get
@@ -44,8 +41,6 @@ namespace Moles
 
                     m_pos += m_vel * dt;
                 }
-
-                ct = Collider.CollisionType.kNotTested;
 
                 // The Y test uses the position after any X push.
                 ct = DiggingGame.Instance.m_collision.GetCollisionTypeAt(m_pos + offY);
@@ -57,7 +52,7 @@ namespace Moles
 
             }
             
-            sinVal += (double)(dt * 1.0f);
+            sinVal += dt;
             double slowWave = Math.Sin(sinVal) * 0.5 + 0.5;
             double fastWave = Math.Sin(sinVal * 7.0) * 0.5 + 0.5;
             // Multiplies a slow and a fast wave, each in 0 to 1, giving a value from 0 to 96.
@@ -74,8 +69,7 @@ namespace Moles
 
         public override Collider.CollisionType CollideWith(Vector2 testPt, Vector2 testHalfSz, Collider.Interaction interaction)
         {
-            Collider.CollisionType ct = base.CollideWith(testPt, testHalfSz, interaction);
-            return ct;
+            return base.CollideWith(testPt, testHalfSz, interaction);
         }
 
 

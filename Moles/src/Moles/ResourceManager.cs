@@ -209,7 +209,7 @@ namespace Moles
                 float t = m_splashTimer / m_splashAnimDuration;
                 t = MathHelper.Clamp( t, 0, 1 );
 
-                Color c = new Color( 255, 255, 255, (int)(byte)(t * 255) );
+                Color c = new Color( 255, 255, 255, (int)(t * 255) );
 
                 float scale = 1.0f + (1 - t) * 1.0f;
 

@@ -129,8 +129,8 @@ namespace Moles
 				{
 					for ( int i = 0; i < kNumBulbs; ++i )
 					{
-						int column = (int)(i % kNumBulbsInRow);
-						int row = (int)(i / kNumBulbsInRow);
+						int column = i % kNumBulbsInRow;
+						int row = i / kNumBulbsInRow;
 						// Bulbs up to the score are lit, so a score of 3 lights bulbs 0 to 2;
 						// scores beyond 10 show all ten lit.
 						Texture2D tex = i < m_score ? ms_bulb[ 0 ] : ms_bulb[ 1 ];

@@ -59,7 +59,7 @@ namespace Moles
 
         public void LoadContent(Game game, ContentManager content, SpriteBatch spriteBatch, SpriteFont font)
         {
-            m_game = (Game)game;
+            m_game = game;
             m_spriteBatch = spriteBatch;
             m_font = font;
         }

@@ -57,9 +57,7 @@ namespace Moles
         /// </summary>
         static Microsoft.Xna.Framework.Input.Buttons UIButtonToXNAButton(Buttons button)
         {
-            Microsoft.Xna.Framework.Input.Buttons ret;
-            ret = (Microsoft.Xna.Framework.Input.Buttons)Enum.Parse(typeof(Microsoft.Xna.Framework.Input.Buttons), button.ToString());
-            return ret;
+            return (Microsoft.Xna.Framework.Input.Buttons)Enum.Parse(typeof(Microsoft.Xna.Framework.Input.Buttons), button.ToString());
         }
 
         /// <summary>

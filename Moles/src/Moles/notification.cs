@@ -163,7 +163,7 @@ namespace Moles
             if (m_colour.A != 0)
             {
                 // The dimming goes up to an alpha of 196 out of 255 when fully shown.
-                activeSB.Draw(ms_plainWhite, ms_FSQRect, new Color(0, 0, 0, (int)(byte)(m_alpha * 196f)));
+                activeSB.Draw(ms_plainWhite, ms_FSQRect, new Color(0, 0, 0, (int)(m_alpha * 196f)));
             }
         }
 

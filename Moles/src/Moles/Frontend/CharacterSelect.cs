@@ -204,7 +204,7 @@ namespace Moles.Frontend
             }
 
             // Pulses the press-start alpha at about 0.48 Hz between 64 and 255 (160 ± 96).
-            m_startAlphaTick += (double)(dt * 3.0f);
+            m_startAlphaTick += dt * 3.0f;
             m_startAlpha = (byte)(Math.Sin(m_startAlphaTick) * 96.0 + 160.0);
 
             m_numEmptySlots = MoleGame.kMaxPlayers;

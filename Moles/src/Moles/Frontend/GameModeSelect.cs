@@ -161,7 +161,7 @@ namespace Moles.Frontend
 
                     // Clamped every frame, so values going over or under the limits snap back, for
                     // example 500+5 goes back to 500.
-                    m_targetGames[m_selectionId] = (int) MathHelper.Clamp(m_targetGames[m_selectionId], m_targetStep, m_targetMax[m_selectionId]);
+                    m_targetGames[m_selectionId] = MathHelper.Clamp(m_targetGames[m_selectionId], m_targetStep, m_targetMax[m_selectionId]);
 
                     // Finalise
                     if (Branorio.Input.Pressed(i, Branorio.Input.ButtonId.kAction))

@@ -41,7 +41,7 @@ namespace Moles.Frontend
             }
 
             // The dim layer's darkness follows alpha, reaching 96 out of 255 when fully shown.
-            activeSB.Draw(Flasher.ms_texture, new Rectangle(0, 0, (int)MoleGame.kScreen.X, (int)MoleGame.kScreen.Y), new Color(0,0,0, (int)(byte)(96.0f*m_alpha)));
+            activeSB.Draw(Flasher.ms_texture, new Rectangle(0, 0, (int)MoleGame.kScreen.X, (int)MoleGame.kScreen.Y), new Color(0,0,0, (int)(96.0f*m_alpha)));
 
             SimpleDraw.Text.Draw("Loading...", m_pos, SimpleDraw.Text.Alignment.CenterMiddle, m_colour, MoleGame.Instance.m_fontGameSmall, activeSB);
         }

@@ -83,8 +83,7 @@ namespace Moles.Frontend
             Microsoft.Xna.Framework.Audio.Cue c = MoleGame.Instance.SoundBank.GetCue("powerup_holyMoly");
             c.Play();
 
-            string musicCue = "music00";
-            MoleGame.Instance.SetMusic(musicCue);
+            MoleGame.Instance.SetMusic("music00");
         }
 
         public override void Exit()
