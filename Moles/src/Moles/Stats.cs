@@ -27,9 +27,8 @@ namespace Moles
             {
                 long sum = 0;
 
-                // Sums all 8 slots, including index 7, which has no named pick-up type and is not
-                // drawn.
-                for (int i = 0; i < 8; i++)
+                // Sums every type, bombs included, though Draw does not list them.
+                for (int i = 0; i < (int)Powerup.Type.kNumTypes; i++)
                     sum += PickupTypeCount[i];
 
                 return sum;
@@ -60,7 +59,7 @@ namespace Moles
         //8 = laser
         //9 = water
         //10 = fall
-        public long[] KilledByCount = new long[12];
+        public long[] KilledByCount = new long[(int)Collider.CollisionType.kNumCollisionTypes];
 
         //0 = speedup
         //1 = speeddown
@@ -69,7 +68,7 @@ namespace Moles
         //4 = holymoley
         //5 = bombsaway
         //6 = random
-        public long[] PickupTypeCount = new long[8];
+        public long[] PickupTypeCount = new long[(int)Powerup.Type.kNumTypes];
 
         //as indexed by the player number, reveal which characters have been used the most
         public long[] CharacterUseCount = new long[MoleGame.kMaxCharacters];
@@ -124,28 +123,28 @@ namespace Moles
             RunningPos += LineSpacing;
             // The player rows map player N to slot N+1, so Player 1 reads slot 2 and Player 4
             // reads slot 5.
-            activeSB.DrawString(font, "Player 1:     " + KilledByCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Player 2:     " + KilledByCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Player 3:     " + KilledByCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Player 4:     " + KilledByCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Walls:        " + KilledByCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Big Bombs:    " + KilledByCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Small Bombs:  " + KilledByCount[7], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Lasers:       " + KilledByCount[8], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Drowning:     " + KilledByCount[9], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Falling:      " + KilledByCount[10], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Player 1:     " + KilledByCount[(int)Collider.CollisionType.kMole0], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Player 2:     " + KilledByCount[(int)Collider.CollisionType.kMole1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Player 3:     " + KilledByCount[(int)Collider.CollisionType.kMole2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Player 4:     " + KilledByCount[(int)Collider.CollisionType.kMole3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Walls:        " + KilledByCount[(int)Collider.CollisionType.kWall], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Big Bombs:    " + KilledByCount[(int)Collider.CollisionType.kBigExplosive], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Small Bombs:  " + KilledByCount[(int)Collider.CollisionType.kSmallExplosive], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Lasers:       " + KilledByCount[(int)Collider.CollisionType.kPredExplosive], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Drowning:     " + KilledByCount[(int)Collider.CollisionType.kWater], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Falling:      " + KilledByCount[(int)Collider.CollisionType.kHole], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
 
             RunningPos = startPos + RightColumn + ThirdSection;
 
             activeSB.DrawString(font, "Collected", RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
             RunningPos += LineSpacing;
-            activeSB.DrawString(font, "Speed Up:       " + PickupTypeCount[0], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Speed Down:     " + PickupTypeCount[1], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Conversion:     " + PickupTypeCount[2], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Invincibility:  " + PickupTypeCount[3], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Holy Moley:     " + PickupTypeCount[4], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Bomb's Away:    " + PickupTypeCount[5], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
-            activeSB.DrawString(font, "Random:         " + PickupTypeCount[6], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Speed Up:       " + PickupTypeCount[(int)Powerup.Type.kSpeedUp], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Speed Down:     " + PickupTypeCount[(int)Powerup.Type.kSpeedDown], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Conversion:     " + PickupTypeCount[(int)Powerup.Type.kConversion], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Invincibility:  " + PickupTypeCount[(int)Powerup.Type.kInvincible], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Holy Moley:     " + PickupTypeCount[(int)Powerup.Type.kHolyMoly], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Bomb's Away:    " + PickupTypeCount[(int)Powerup.Type.kBombsAway], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
+            activeSB.DrawString(font, "Random:         " + PickupTypeCount[(int)Powerup.Type.kQuestionMark], RunningPos += LineSpacing, Microsoft.Xna.Framework.Color.White);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Moles.Frontend
     /// </summary>
     class AwardsScreen: Menu
     {
-        const int kNumSelections = 12;
+        const int kNumSelections = (int)Awards.AwardName.kNumAwards;
         int kNumInColumn = 4;
 
         bool m_selectionMade;
